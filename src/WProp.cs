@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Pushes a player's body back out of this prop while they touch.
+/// </summary>
+public class WProp : MonoBehaviour
+{
+    void OnCollisionEnter(Collision other)
+    {
+        PropCol(other);
+    }
+    void OnCollisionStay(Collision other)
+    {
+        PropCol(other);
+    }
+
+    void PropCol(Collision contact)
+    {
+        // Only the first contact is used to find the other body.
+        Collider c = contact.contacts[0].otherCollider;
+        Rigidbody r = c.attachedRigidbody;
+        if (r != null)
+        {
+            if (r.gameObject.tag == "Player")
+            {
+                // The collision impulse is taken off the player's velocity on enter and on every
+                // step of contact.
+                r.velocity -= contact.impulse;
+            }
+        }
+    }
+}
