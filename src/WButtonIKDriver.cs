@@ -16,7 +16,7 @@ public class WIKLimb : MonoBehaviour {
     public float headTorsoRatio = 0.3f;
 
     /// <summary>
-    /// The original eye target and ratio are kept so Toggle(false) can restore them.
+    /// The original eye target and ratio are kept so Toggle(true) can restore the target.
     /// </summary>
     void Awake () {
         limb.anim = anim;

@@ -74,7 +74,7 @@ public class WNetriumMainMenuAnim
 
     public void Levels(bool enabled)
     {
-        // The layer weight is 0 when enabled is true and 1 when it is false, so the argument order
+        // The layer weight is 1 when enabled is true and 0 when it is false, so the argument order
         // decides the visible state.
         animator.SetLayerWeight(1, WGame.BoolFork(enabled, 0.0f, 1.0f));
     }

@@ -1020,7 +1020,7 @@ public class WRider : MonoBehaviour
             }
 
             // Speed lines
-            anim.SpeedLines(Mathf.Clamp01(handling.physics.NormByCap(gVel.speed, handling.physics.dash) * state.cappedDash));
+            anim.SpeedLines(Mathf.Clamp01(handling.physics.NormByCap(gVel.speed, handling.physics.dash) * state.cappedDash), 1);
 
             // Orbit fixed point
             camOrbit.position = selfOrbit.position;
@@ -1620,8 +1620,8 @@ public class WRider : MonoBehaviour
         if (state.state == s_onGround)
         {
             float fricFactor = WGame.BoolFork(vert, handling.misc.ground.rollFriction, 0);
-            // With no stick input on flat ground friction is 0, on vert rollFriction, so the rider
-            // coasts.
+            // With no stick input friction is rollFriction on flat ground and 0 on vert, so the rider
+            // coasts on vert.
             fric = Mathf.Lerp(fricFactor, fric, ride);
         }
 
@@ -2640,7 +2640,7 @@ public class WRider : MonoBehaviour
     {
         if (decay > 0)
         {
-            // Decay value d empties one unit of dash over d seconds via Countdown.
+            // Countdown takes seconds per unit, so decay value d empties d units of dash a second.
             state.dash = WGame.Countdown(state.dash, 1 / decay);
             state.cappedDash = Mathf.Clamp01(state.dash);
         }

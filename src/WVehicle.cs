@@ -216,7 +216,7 @@ void Brake()
 
 public void Stand()
 {
-  // -1 marks no braking in progress; the timer counts down by the given rate until it reaches
+  // -1 marks no braking in progress; the timer falls one unit every 0.5 seconds until it reaches
   // zero.
   if(brakeTimer != -1.0f)
   {

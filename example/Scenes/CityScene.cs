@@ -1,0 +1,73 @@
+using UnityEngine;
+
+/// <summary>
+/// The "city" level (the tutorial loads it too, in its forced free mode). The start point faces
+/// +z at the origin; ahead a bush and a metal rail (feet line 2.5 up, z 110 to 190), on the right
+/// a wall (face at x 12, z 40 to 200, 20 high), on the left a launch ramp (20 degrees, top 10 up at
+/// z 88), behind an electric puddle (the hazard, z -43 to -37). Units are a quarter metre.
+/// </summary>
+public static class CityScene
+{
+    public static void Build()
+    {
+        SystemPrefab.Layers();
+        Box("ground", new Vector3(0f, -1f, 150f), new Vector3(400f, 2f, 600f), SystemPrefab.GroundLayer);
+
+        GameObject start = Make.Obj("StartPoint");
+        start.tag = "Start Point";
+        WNetriumStartPoint sp = start.AddComponent<WNetriumStartPoint>();
+        sp.anim = start.AddComponent<Animator>();
+        // The rider hops in: 10 up and 10 forward, relative to the start point.
+        sp.startVelocity = new Vector3(0f, 10f, 10f);
+
+        // The rail: three waypoints facing along it; the Grindable adds their GrindableWaypoints,
+        // trigger capsules, tag and layer when it wakes. Each segment also carries its solid bar,
+        // which the rider's grind check (ignoring triggers) finds.
+        GameObject rail = Make.Obj("rail");
+        rail.tag = "Grindable";
+        Grindable grindable = rail.AddComponent<Grindable>();
+        grindable.material = Grindable.RailMaterial.metal;
+        grindable.thickness = 0.6f;
+        grindable.waypoints = new Transform[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Transform w = Make.Obj("waypoint" + i, rail.transform, new Vector3(0f, 2.5f, 110f + 40f * i)).transform;
+            grindable.waypoints[i] = w;
+            if (i < 2)
+            {
+                BoxCollider bar = w.gameObject.AddComponent<BoxCollider>();
+                bar.center = new Vector3(0f, -0.3f, 20f);
+                bar.size = new Vector3(0.5f, 0.6f, 40f);
+            }
+        }
+
+        Box("wall", new Vector3(14f, 10f, 120f), new Vector3(4f, 20f, 160f), 0);
+
+        GameObject ramp = Box("ramp", Vector3.zero, new Vector3(16f, 4f, 30f), SystemPrefab.GroundLayer);
+        ramp.transform.rotation = Quaternion.Euler(-20f, 0f, 0f);
+        // The low edge of its top face meets the ground at (-40, 0, 60).
+        ramp.transform.position = new Vector3(-40f, 0f, 60f) + ramp.transform.forward * 15f - ramp.transform.up * 2f;
+
+        Trigger("bush", new Vector3(0f, 2f, 45f), new Vector3(6f, 4f, 6f), "Foliage");
+        Trigger("bush", new Vector3(-20f, 2f, 30f), new Vector3(6f, 4f, 6f), "Foliage");
+        Trigger("electricPuddle", new Vector3(0f, 1f, -40f), new Vector3(40f, 2f, 6f), "Hazard");
+    }
+
+    static GameObject Box(string name, Vector3 position, Vector3 size, int layer)
+    {
+        GameObject go = Make.Obj(name, null, position);
+        go.layer = layer;
+        go.AddComponent<BoxCollider>().size = size;
+        go.AddComponent<MeshRenderer>();
+        return go;
+    }
+
+    static void Trigger(string name, Vector3 position, Vector3 size, string tag)
+    {
+        GameObject go = Make.Obj(name, null, position);
+        go.tag = tag;
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.size = size;
+        box.isTrigger = true;
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for UnityEngine's Vector2 (Unity cannot be had here): Unity's documented 2D vector maths.
+using System;
+using System.Globalization;
+
+namespace UnityEngine;
+
+public struct Vector2 : IEquatable<Vector2>
+{
+    public const float kEpsilon = 1e-5f;
+    public float x;
+    public float y;
+
+    public Vector2(float x, float y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+
+    public float this[int i]
+    {
+        get { return i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
+        set
+        {
+            if (i == 0) x = value;
+            else if (i == 1) y = value;
+            else throw new IndexOutOfRangeException("Invalid Vector2 index!");
+        }
+    }
+
+    public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+    public static Vector2 one { get { return new Vector2(1f, 1f); } }
+    public static Vector2 up { get { return new Vector2(0f, 1f); } }
+    public static Vector2 down { get { return new Vector2(0f, -1f); } }
+    public static Vector2 left { get { return new Vector2(-1f, 0f); } }
+    public static Vector2 right { get { return new Vector2(1f, 0f); } }
+
+    public float sqrMagnitude { get { return x * x + y * y; } }
+    public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+    public Vector2 normalized
+    {
+        get
+        {
+            float m = magnitude;
+            return m > kEpsilon ? this / m : zero;
+        }
+    }
+    public void Normalize() { this = normalized; }
+
+    public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
+    public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+    public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+    public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
+    public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
+    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+    public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
+    public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+    {
+        Vector2 d = target - current;
+        float sq = d.sqrMagnitude;
+        if (sq == 0f || (maxDistanceDelta >= 0f && sq <= maxDistanceDelta * maxDistanceDelta))
+        {
+            return target;
+        }
+        return current + d / (float)Math.Sqrt(sq) * maxDistanceDelta;
+    }
+    public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
+    {
+        return v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
+    }
+    public static float Angle(Vector2 from, Vector2 to)
+    {
+        float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+        return d < 1e-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
+    }
+
+    public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+    public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+    public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+    public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+    public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.x / b.x, a.y / b.y); }
+    public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+    public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
+    public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+    public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < kEpsilon * kEpsilon; }
+    public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+    public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+    public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+    public bool Equals(Vector2 o) { return x.Equals(o.x) && y.Equals(o.y); }
+    public override bool Equals(object o) { return o is Vector2 v && Equals(v); }
+    public override int GetHashCode() { return HashCode.Combine(x, y); }
+    public override string ToString()
+    {
+        return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+    }
+}
