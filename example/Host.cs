@@ -61,7 +61,7 @@ public static class Host
                 break;
             case "hold": held.Add(Key(arg)); Input.SetKey(Key(arg), true); break;
             case "release": held.Remove(Key(arg)); Input.SetKey(Key(arg), false); break;
-            case "axis": Input.SetAxis(arg, Num(2, 0)); break;
+            case "axis": Input.SetAxis(string.Join(" ", p, 1, p.Length - 2), Num(p.Length - 1, 0)); break;
             case "touch": Touch(arg, Mathf.Max(Num(2, 0), Frame)); break;
             case "click":
                 Button button = Find<Button>(arg, b => b.isActiveAndEnabled && b.interactable);

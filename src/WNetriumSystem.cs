@@ -248,14 +248,15 @@ public class WNetriumSystem : MonoBehaviour
     bool countdown;
 
     /// <summary>
-    /// Locks input, pausing and scoring for 2 seconds while the start point animates. canScore is
-    /// not turned back on in GameStart.
+    /// Locks input, pausing and scoring for 2 seconds while the start point animates; scoring is
+    /// then given back as it was.
     /// </summary>
     IEnumerator PlayCountdown(WNetriumStartPoint startPoint)
     {
         startPoint.Animate();
 
         state.canPause = false;
+        bool couldScore = state.canScore;
         state.canScore = false;
 
         rider.EnableInput(false);
@@ -263,6 +264,7 @@ public class WNetriumSystem : MonoBehaviour
         countdown = false;
 
         yield return new WaitForSeconds(2f);
+        state.canScore = couldScore;
 
         GameStart();
     }

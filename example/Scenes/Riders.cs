@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The rider prefabs Nat, Zinnie and Jae. Units are a quarter metre (the speedometre divides by 4),
 /// speeds and forces are per physics step as RiderProperties reads them: ground riding settles at
-/// speed / friction (1.2 / 0.04 = 30 units a second), dashing toward 2 / 0.04 = 50.
+/// speed / friction (0.6 / 0.02 = 30 units a second), dashing toward 1 / 0.02 = 50.
 /// </summary>
 public static class Riders
 {
@@ -22,8 +22,9 @@ public static class Riders
 
     public static WRider Prefab(int index)
     {
+        // Built like a scene (wake-up deferred), so a prefab never wakes, wherever it is asked for.
         if (prefabs[index] == null)
-            prefabs[index] = Build(index);
+            PlayerLoop.Build(() => prefabs[index] = Build(index));
         return prefabs[index];
     }
 
@@ -78,16 +79,17 @@ public static class Riders
     }
 
     /// <summary>
-    /// Per-state physics. Global scales them by rider: Nat is fast, Jae steers tighter, Zinnie is
-    /// even. Gravity: 1.8 a step in the air, 1 while jump is held.
+    /// Per-state physics (speed, decel, cap, gravity, friction, control). Global scales them by
+    /// rider: Nat is fast, Jae steers tighter, Zinnie is even. Gravity is 1.8 a step in the air, 1
+    /// while jump is held, 0.3 on ground slopes; in the air the stick pushes only 0.1 a step.
     /// </summary>
     static void Tuning(RiderPhysicsProperties p, int index)
     {
         p.global = State(index == 0 ? 1.1f : 1f, 1f, index == 0 ? 1.1f : 1f, 1f, 1f, index == 2 ? 1.25f : 1f);
-        p.ground = State(1.2f, 2f, 40f, 2f, 0.04f, 0.6f);
-        p.dash = State(2f, 2f, 60f, 2f, 0.04f, 0.4f);
-        p.jump = State(1f, 1f, 60f, 1f, 0.004f, 0.05f);
-        p.air = State(1f, 1f, 60f, 1.8f, 0.004f, 0.05f);
+        p.ground = State(0.6f, 2f, 40f, 0.3f, 0.02f, 1.5f);
+        p.dash = State(1f, 2f, 60f, 0.3f, 0.02f, 1f);
+        p.jump = State(0.1f, 0.3f, 60f, 1f, 0.004f, 0.05f);
+        p.air = State(0.1f, 0.3f, 60f, 1.8f, 0.004f, 0.05f);
         p.grind = State(1f, 1f, 60f, 1.5f, 0.003f, 0.05f);
         p.wallride = State(1f, 1f, 60f, 1.2f, 0.005f, 0.05f);
     }

@@ -37,6 +37,7 @@ public static class StartScenes
         music.title = Make.Label("songTitle", musicUI);
         music.artist = Make.Label("songArtist", musicUI);
         music.volumeSlider = Make.Part<UnityEngine.UI.Slider>("musicVolume", musicUI);
+        music.volumeSlider.value = 1f;
         music.titleAnim = Make.Part<Animator>("musicAnim", musicUI);
         audio.universalSounds.name = "universal";
         audio.universalSounds.sounds = new[] { Sound("select"), Sound("swoosh"), Sound("back"), Sound("start") };

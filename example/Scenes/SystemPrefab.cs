@@ -23,8 +23,13 @@ public static class SystemPrefab
 
     public static WNetriumSystem Prefab()
     {
-        if (prefab != null)
-            return prefab;
+        if (prefab == null)
+            PlayerLoop.Build(Build);
+        return prefab;
+    }
+
+    static void Build()
+    {
         Layers();
         GameObject root = Make.Obj("System");
         WNetriumSystem system = root.AddComponent<WNetriumSystem>();
@@ -133,7 +138,7 @@ public static class SystemPrefab
         Make.Fill(system.race.gameObject);
 
         PlayerLoop.Prefab(root);
-        return prefab = system;
+        prefab = system;
     }
 
     static WTouchButton Touch(string name, Transform parent, float x, float y)

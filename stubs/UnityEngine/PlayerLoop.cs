@@ -369,5 +369,7 @@ public static class PlayerLoop
         SceneManager.activeSceneName = name;
         Build(builder);
         SceneManager.Loaded(name);
+        // What the scene's wake-up destroyed is gone before its first frame.
+        DestroyPending();
     }
 }
