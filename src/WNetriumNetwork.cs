@@ -47,7 +47,11 @@ public class WNetriumNetwork : NetworkBehaviour
                 systemInstance.state.online = true;
 
                 systemInstance.rider = Instantiate(WGame.game.rider, startPoint.transform.position, startPoint.transform.rotation);
-                systemInstance.PlayerInit(startPoint);
+                systemInstance.PreInit();
+                if (systemInstance.allOK)
+                {
+                    systemInstance.PlayerInit(startPoint);
+                }
 
                 // Only the rider is network-spawned; the system instance stays local to the
                 // server.

@@ -9,5 +9,6 @@ public static class Scenes
         SceneManager.Register("start", StartScenes.Start);
         SceneManager.Register("mainMenu", MainMenuScene.Build);
         SceneManager.Register("city", CityScene.Build);
+        SceneManager.Register("online", OnlineScene.Build);
     }
 }
