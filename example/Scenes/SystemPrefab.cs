@@ -207,6 +207,7 @@ public static class SystemPrefab
         }
         bar.cursor = Make.Part<Image>("cursor", t).rectTransform;
         bar.pressTemplates = new[] { Make.Part<Image>("press", t).rectTransform, Make.Part<Image>("repress", t).rectTransform };
+        GraffitiParts.Bar(g);
         return g;
     }
 

@@ -191,8 +191,14 @@ public static class Physics
         }
         foreach (KeyValuePair<(int, int), Pair> p in before)
         {
-            if (!now.ContainsKey(p.Key)) Dispatch(p.Value, "Exit");
+            // As in Unity, a collider disabled, deactivated or destroyed while touching sends no Exit.
+            if (!now.ContainsKey(p.Key) && Live(p.Value.a) && Live(p.Value.b)) Dispatch(p.Value, "Exit");
         }
+    }
+
+    static bool Live(Collider c)
+    {
+        return c != null && c.enabled && c.gameObject.activeInHierarchy;
     }
 
     internal static void ResetWorld()
