@@ -154,6 +154,7 @@ public class WNetriumChallenge : MonoBehaviour
         WNetriumResultsStatic.game          = WGame.game;
         WNetriumResultsStatic.sys           = system;
         WNetriumResultsStatic.time          = state.timer;
+        WNetriumResultsStatic.score         = system.score;
         StartCoroutine(ToResults());
     }
 

@@ -84,6 +84,7 @@ public class WNetriumRace : MonoBehaviour
         WNetriumResultsStatic.sys = system;
 
         WNetriumResultsStatic.time = state.timer;
+        WNetriumResultsStatic.score = system.score;
 
         StartCoroutine(ToResults());
     }

@@ -264,7 +264,7 @@ public static class Riders
     }
 
     /// <summary>A blank clip; events as (function, time, argument) triples, the argument int or float.</summary>
-    static AnimationClip Clip(string name, float length, bool loop, params object[] events)
+    public static AnimationClip Clip(string name, float length, bool loop, params object[] events)
     {
         AnimationClip c = new AnimationClip(name, length, loop);
         for (int i = 0; i < events.Length; i += 3)

@@ -129,7 +129,7 @@ public static class SystemPrefab
         // issues'; blank parts keep their per-frame updates whole until the other two are gone).
         system.adventure = Make.Part<WNetriumAdventure>("adventure", root.transform);
         system.adventure.system = system;
-        system.challenge = Make.Part<WNetriumChallenge>("challenge", root.transform);
+        system.challenge = ChallengeParts.Challenge(system, root.transform);
         system.challenge.system = system;
         system.race = Make.Part<WNetriumRace>("race", root.transform);
         system.race.system = system;
@@ -151,7 +151,7 @@ public static class SystemPrefab
         return b;
     }
 
-    static WSoundEffect Sound(string name, float length)
+    public static WSoundEffect Sound(string name, float length)
     {
         return new WSoundEffect { clips = new[] { Make.Clip(name, length) } };
     }
@@ -164,7 +164,7 @@ public static class SystemPrefab
         return new WLoopableBank { name = name, loops = loops };
     }
 
-    static WMenu Menu(string name, Transform parent, EventSystem es, WNetriumSystem system = null, params string[] calls)
+    public static WMenu Menu(string name, Transform parent, EventSystem es, WNetriumSystem system = null, params string[] calls)
     {
         WMenu menu = Make.Part<WMenu>(name, parent);
         menu.eventSystem = es;
