@@ -42,6 +42,7 @@ public class WNetriumRace : MonoBehaviour
     public void Init()
     {
         race = FindObjectOfType<WRace>();
+        WNetriumRaceResultsStatic.checkpointsHit = 0;
         ShuffleTriggers();
         // The system countdown starts at baseTime; AddTime clamps it to system.time, so hits
         // cannot push it past this value.
@@ -51,6 +52,7 @@ public class WNetriumRace : MonoBehaviour
     public void Trigger(WObjectiveTrigger trig)
     {
         trig.Trigger();
+        WNetriumRaceResultsStatic.checkpointsHit++;
         ShuffleTriggers();
         system.AddTime(rules.baseTime);
     }
@@ -80,6 +82,7 @@ public class WNetriumRace : MonoBehaviour
     public void CompileResults()
     {
         // Results are passed through statics because the results prefab reads them in Awake.
+        WNetriumRaceResultsStatic.time = state.timer;
         WNetriumResultsStatic.game = WGame.game;
         WNetriumResultsStatic.sys = system;
 

@@ -76,6 +76,10 @@ public class WNetriumRaceResults : MonoBehaviour
         {
             case "leaderboard":
                 menu.Close(true);
+                WScoreboard board = Instantiate(WScoreboard.scoreboard);
+                board.system = sys;
+                board.AddScore(time);
+                board.DisplayScores(true);
                 break;
         }
 

@@ -133,6 +133,7 @@ public static class SystemPrefab
         system.challenge.system = system;
         system.race = Make.Part<WNetriumRace>("race", root.transform);
         system.race.system = system;
+        RaceParts.Race(system.race, camera.transform, eventSystem);
         Make.Fill(system.adventure.gameObject);
         Make.Fill(system.challenge.gameObject);
         Make.Fill(system.race.gameObject);
