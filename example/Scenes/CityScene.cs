@@ -61,6 +61,7 @@ public static class CityScene
         for (int i = 0; i < 20; i++)
             Trigger("grate", new Vector3(0f, 0.5f, -40f - 10f * i), new Vector3(40f, 1f, 2f), "Hazard");
         GraffitiParts.City();
+        RaceParts.Checkpoints();
     }
 
     public static GameObject Box(string name, Vector3 position, Vector3 size, int layer)
