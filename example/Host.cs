@@ -16,11 +16,13 @@ public static class Host
 {
     public const float Frame = 1f / 60f;
     static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+    static UnityEngine.Touch[] fingers = new UnityEngine.Touch[0];
 
     public static void Start(string firstScene = "prestart")
     {
         PlayerLoop.Reset();
         held.Clear();
+        fingers = new UnityEngine.Touch[0];
         Scenes.Register();
         SceneManager.LoadScene(firstScene);
         // The first scenes hand on to each other a frame apart: prestart, start, mainMenu.
@@ -63,6 +65,7 @@ public static class Host
             case "release": held.Remove(Key(arg)); Input.SetKey(Key(arg), false); break;
             case "axis": Input.SetAxis(string.Join(" ", p, 1, p.Length - 2), Num(p.Length - 1, 0)); break;
             case "touch": Touch(arg, Mathf.Max(Num(2, 0), Frame)); break;
+            case "fingers": Fingers((int)Num(1, 0), new Vector2(Num(2, 0), Num(3, 0)), Num(4, 0)); break;
             case "click":
                 Button button = Find<Button>(arg, b => b.isActiveAndEnabled && b.interactable);
                 if (button == null)
@@ -129,6 +132,28 @@ public static class Host
             Step(1);
         }
         Input.SetTouches(new UnityEngine.Touch[0]);
+    }
+
+    /// <summary>
+    /// n fingers on the screen at the point: new ones go down, ones already down move there, ones
+    /// past n lift; the rest stay down (not moving) after the given seconds, until the next call.
+    /// </summary>
+    static void Fingers(int n, Vector2 point, float seconds)
+    {
+        var touches = new UnityEngine.Touch[Mathf.Max(n, fingers.Length)];
+        for (int i = 0; i < touches.Length; i++)
+        {
+            Vector2 from = i < fingers.Length ? fingers[i].position : point;
+            TouchPhase phase = i >= n ? TouchPhase.Ended : i >= fingers.Length ? TouchPhase.Began : from != point ? TouchPhase.Moved : TouchPhase.Stationary;
+            touches[i] = new UnityEngine.Touch { fingerId = i, position = i < n ? point : from, deltaPosition = i < n ? point - from : Vector2.zero, phase = phase, radius = 10f };
+        }
+        Input.SetTouches(touches);
+        Step(1);
+        fingers = new UnityEngine.Touch[n];
+        for (int i = 0; i < n; i++)
+            fingers[i] = new UnityEngine.Touch { fingerId = i, position = point, phase = TouchPhase.Stationary, radius = 10f };
+        Input.SetTouches(fingers);
+        Step(Mathf.RoundToInt(seconds / Frame) - 1);
     }
 
     /// <summary>The first scene object of that name (active ones first) carrying a T that passes the test.</summary>

@@ -673,7 +673,7 @@ public class WRider : MonoBehaviour
         if (Input.touches.Length > 0)
         {
             Touch[] touches = Input.touches;
-            Vector3 joystick = WGame.TouchFromPoint(touches[0], touchBase);
+            Vector3 joystick = WGame.TouchFromPoint(touches[0], touches[0].phase == TouchPhase.Began ? touches[0].position : touchBase);
             joystick = new Vector3(joystick.x, 0, joystick.y);
 
             vinput.movement.axes += joystick;

@@ -66,6 +66,9 @@ public static class SystemPrefab
         t.turn = Touch("t_turn", touch, 620, -450);
         t.tag = Touch("t_tag", touch, 860, -250);
         t.pause = Touch("t_pause", touch, 860, 480);
+        // Dash shares its key with tagPress (RiderInput), so the dash button is the tagPress touch.
+        system.input.t_tagPress = t.dash;
+        touch.gameObject.AddComponent<IfPlatform>().platforms = new[] { RuntimePlatform.Android };
 
         // Physics audio: sound banks by id (WRiderAudio's s_ and l_ numbers), one sound per surface
         // material (concrete, metal); its sources are the rider's.
