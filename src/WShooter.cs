@@ -79,7 +79,7 @@ public class WShooter : MonoBehaviour
     public bool TestSight(Transform eye, Transform other)
     {
         return ((1 << other.gameObject.layer) | see) == see &&
-            !Physics.Linecast(eye.position, other.position, -(1 << see));
+            !Physics.Linecast(eye.position, other.position, ~see);
     }
 
     protected WEffect Unpool(WEffect effect, Transform tf)

@@ -187,7 +187,7 @@ public static class Riders
         a.orbitTarget = Make.Obj("orbitTarget", model.transform, new Vector3(0f, 5f, 0f));
         Transform handL = Make.Obj("handL", a.spine, new Vector3(-1.2f, 0f, 0.5f)).transform;
         Transform handR = Make.Obj("handR", a.spine, new Vector3(1.2f, 0f, 0.5f)).transform;
-        a.grabPoints = new[] { handL, handR };
+        a.grabPoints = new[] { handL, handR, Make.Obj("kneeL", model.transform, new Vector3(-0.6f, 1.5f, 0.4f)).transform, Make.Obj("kneeR", model.transform, new Vector3(0.6f, 1.5f, 0.4f)).transform };
         a.sprayCan = Make.Part<Animator>("sprayCan", handR);
         a.canPress = Particles("canPress", a.sprayCan.transform, 30f);
         a.sprayCan.gameObject.SetActive(false);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Animator and AnimationClip (Unity cannot be had here): parameters, layers with
-// weights, a host-made state table of blank clips (length, loop, events), trigger transitions, IK targets kept;
-// each engine tick advances every layer's clip and sends the events it crossed to the object's MonoBehaviours.
+// weights, a host-made state table of blank clips (length, loop, events, transform curves; a state's speed
+// parameter), trigger transitions, IK targets kept; each engine tick advances every layer's clip, sets its
+// curves and sends the events it crossed to the object's MonoBehaviours.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -40,12 +41,14 @@ public class AnimationEvent
     public Object objectReferenceParameter;
 }
 
-// A blank clip: no curves, only its length, looping and events.
+// A blank clip: its length, looping, events and the transform curves the host sets (path, "localPosition.x"...).
 public class AnimationClip : Object
 {
     public float length;
     public bool loop;
     public List<AnimationEvent> events = new List<AnimationEvent>();
+    public List<string> curvePaths = new List<string>(), curveProperties = new List<string>();
+    public List<AnimationCurve> curves = new List<AnimationCurve>();
 
     public AnimationClip() { }
 
@@ -58,6 +61,28 @@ public class AnimationClip : Object
 
     public bool isLooping { get { return loop; } }
     public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+
+    public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+    {
+        curvePaths.Add(relativePath);
+        curveProperties.Add(propertyName);
+        curves.Add(curve);
+    }
+
+    // Sets each curve's value at time t on the transform property it names, under root.
+    internal void Sample(Transform root, float t)
+    {
+        for (int i = 0; i < curves.Count; i++)
+        {
+            Transform tf = curvePaths[i] == "" ? root : root.Find(curvePaths[i]);
+            string[] p = curveProperties[i].Split('.');
+            PropertyInfo pi = typeof(Transform).GetProperty(p[0]);
+            if (tf == null || pi == null) continue;
+            Vector3 v = (Vector3)pi.GetValue(tf);
+            v["xyz".IndexOf(p[1])] = curves[i].Evaluate(t);
+            pi.SetValue(tf, v);
+        }
+    }
 }
 
 public struct AnimatorStateInfo
@@ -87,6 +112,7 @@ public class Animator : Behaviour, IEngineUpdate
     public AnimationClip clip;
     public List<string> stateNames = new List<string>();
     public List<AnimationClip> stateClips = new List<AnimationClip>();
+    public List<string> stateSpeedParameters = new List<string>();
     public List<string> layerNames = new List<string> { "Base Layer" };
     public List<float> layerWeights = new List<float> { 1f };
     public List<string> transitionTriggers = new List<string>();
@@ -143,11 +169,14 @@ public class Animator : Behaviour, IEngineUpdate
     public void ResetTrigger(string name) { B[StringToHash(name)] = false; }
     public void ResetTrigger(int id) { B[id] = false; }
 
-    // Host side: a state with its clip; an any-state transition taken when the trigger is set.
-    public void AddState(string name, AnimationClip stateClip)
+    // Host side: a state with its clip (its speed times a float parameter if named); an any-state
+    // transition taken when the trigger is set.
+    public void AddState(string name, AnimationClip stateClip, string speedParameter = null)
     {
         stateNames.Add(name);
         stateClips.Add(stateClip);
+        while (stateSpeedParameters.Count < stateNames.Count) stateSpeedParameters.Add(null);
+        stateSpeedParameters[stateNames.Count - 1] = speedParameter;
     }
 
     public void AddTransition(string trigger, string toState)
@@ -307,11 +336,13 @@ public class Animator : Behaviour, IEngineUpdate
         {
             LayerState s = states[l];
             AnimationClip c = s.clip;
-            if (c == null || dt <= 0f || c.length <= 0f)
+            int k0 = stateNames.IndexOf(s.name);
+            float ldt = k0 >= 0 && k0 < stateSpeedParameters.Count && stateSpeedParameters[k0] != null ? dt * GetFloat(stateSpeedParameters[k0]) : dt;
+            if (c == null || ldt <= 0f || c.length <= 0f)
             {
                 continue;
             }
-            float t0 = s.time, t1 = c.loop ? t0 + dt : Math.Min(t0 + dt, c.length);
+            float t0 = s.time, t1 = c.loop ? t0 + ldt : Math.Min(t0 + ldt, c.length);
             if (t1 <= t0 && !s.fresh) continue;
             // Events fire on layers with weight (the base layer always has it).
             if (l == 0 || GetLayerWeight(l) > 0f)
@@ -328,6 +359,7 @@ public class Animator : Behaviour, IEngineUpdate
             }
             s.time = t1;
             s.fresh = false;
+            c.Sample(transform, c.loop ? t1 % c.length : t1);
         }
         due.Sort((a, b) => a.Key.CompareTo(b.Key));
         foreach (KeyValuePair<float, AnimationEvent> d in due)
