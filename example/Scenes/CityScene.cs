@@ -62,6 +62,7 @@ public static class CityScene
             Trigger("grate", new Vector3(0f, 0.5f, -40f - 10f * i), new Vector3(40f, 1f, 2f), "Hazard");
         GraffitiParts.City();
         RaceParts.Checkpoints();
+        CityLife.Build();
     }
 
     public static GameObject Box(string name, Vector3 position, Vector3 size, int layer)

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Graffiti as the scenes hold it: the rhythm bar's clips and fixed patterns in the system prefab,
 /// and in the city three spots on the wall's face (x 12) at z 50, 75 and 100, the last with a
-/// linked spot above it, and a sprayable van parked left of the start lane at z 18.
+/// linked spot above it, and a sprayable van parked left of the start point.
 /// A pattern is one row a segment: its time, then start and end of each press.
 /// </summary>
 public static class GraffitiParts
@@ -37,13 +37,13 @@ public static class GraffitiParts
         c.linkedTo.Add(top);
 
         // The van: its body solid, its sprayable side a trigger reaching into the lane.
-        GameObject body = CityScene.Box("van", new Vector3(-10f, 3f, 18f), new Vector3(6f, 6f, 14f), 0);
+        GameObject body = CityScene.Box("van", new Vector3(-10f, 3f, 2f), new Vector3(6f, 6f, 14f), 0);
         GameObject side = Make.Obj("van_paint", body.transform);
         side.tag = "Sprayable";
         BoxCollider zone = side.AddComponent<BoxCollider>();
         zone.isTrigger = true;
-        zone.center = new Vector3(6f, 0f, 0f);
-        zone.size = new Vector3(18f, 10f, 16f);
+        zone.center = new Vector3(6f, 0f, 13f);
+        zone.size = new Vector3(18f, 10f, 18f);
         WSprayable s = side.AddComponent<WSprayable>();
         s.mesh = body.GetComponent<MeshRenderer>();
         s.mesh.sharedMaterials = new[] { new Material { name = "van paint" } };
