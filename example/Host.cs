@@ -64,8 +64,10 @@ public static class Host
             case "axis": Input.SetAxis(string.Join(" ", p, 1, p.Length - 2), Num(p.Length - 1, 0)); break;
             case "touch": Touch(arg, Mathf.Max(Num(2, 0), Frame)); break;
             case "click":
-                Button button = Find<Button>(arg, b => b.isActiveAndEnabled && b.interactable);
-                if (button == null)
+                // With N, the Nth active button of that name (rows made from one prefab share it).
+                Button button = p.Length > 2 ? PlayerLoop.AllComponents<Button>().Where(b => b.name == arg && b.isActiveAndEnabled)
+                    .ElementAtOrDefault((int)Num(2, 1) - 1) : Find<Button>(arg, b => b.isActiveAndEnabled && b.interactable);
+                if (button == null || !button.interactable)
                     return "no active button " + arg + "\n";
                 button.onClick.Invoke();
                 Step(1);

@@ -55,7 +55,13 @@ public class WNetriumAdventure : MonoBehaviour {
         }
 
         // Only the first launch-at-start mission, in name order, decides where the rider starts.
-        if (l.Count > 0) system.rider.Teleport(l[0].transform.position);
+        // The teleport waits a frame, for PlayerInit to bind the rider (WRider.Init) and place it.
+        if (l.Count > 0) StartCoroutine(TeleportAtStart(l[0].transform.position));
+    }
+
+    IEnumerator TeleportAtStart(Vector3 to) {
+        yield return null;
+        system.rider.Teleport(to);
     }
 
     void Update() {
@@ -107,6 +113,8 @@ public class WNetriumAdventure : MonoBehaviour {
 
         system.HUD.elements.Enable(true, false, false, true, true);
         system.state.canScore = false;
+        // Adventure has no clock: a time of -1 hides it and never runs out (nor counts down at start).
+        system.time = -1f;
     }
 
     void SpotsInit() {

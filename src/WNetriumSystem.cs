@@ -152,7 +152,7 @@ public class WNetriumSystem : MonoBehaviour
         HUD.UpdateTime(remainingTime);
         rider.StartPoint(startPoint);
 
-        // -1 is the online marker set by the network spawn, so the 2 second countdown is skipped.
+        // -1 (the network spawn's online marker, or adventure's: no clock) skips the 2 second countdown.
         if(time == -1f)
         {
             GameStart();

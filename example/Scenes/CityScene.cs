@@ -60,6 +60,7 @@ public static class CityScene
         // The hazard: electric grates across the way behind, every 10 units from z -40 to -230.
         for (int i = 0; i < 20; i++)
             Trigger("grate", new Vector3(0f, 0.5f, -40f - 10f * i), new Vector3(40f, 1f, 2f), "Hazard");
+        CityMissions.Build();
     }
 
     static GameObject Box(string name, Vector3 position, Vector3 size, int layer)

@@ -164,7 +164,7 @@ public static class MainMenuScene
         return dropdown;
     }
 
-    static WNetriumRiderDataRider Rider(WNetriumMainMenu menu, Transform parent, int index, string name, Color colour,
+    public static WNetriumRiderDataRider Rider(MonoBehaviour menu, Transform parent, int index, string name, Color colour,
         string specialty, float speed, float power, float tricks, float graffiti, bool unlocked)
     {
         GameObject icon = Make.Obj("r_" + name.ToLowerInvariant(), parent);

@@ -9,5 +9,7 @@ public static class Scenes
         SceneManager.Register("start", StartScenes.Start);
         SceneManager.Register("mainMenu", MainMenuScene.Build);
         SceneManager.Register("city", CityScene.Build);
+        SceneManager.Register("intro", StoryScenes.Intro);
+        SceneManager.Register("ending", StoryScenes.Ending);
     }
 }

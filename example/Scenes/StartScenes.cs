@@ -19,6 +19,9 @@ public static class StartScenes
         Bind(game.input);
         game.debug = new WDebug();
         game.systemPrefab = SystemPrefab.Prefab();
+        game.episodeLevel = new WNetriumLevel { sceneName = "city", mode = WGame.WGameMode.adventure };
+        game.episodeIntroScene = "intro";
+        game.episodeEndingScene = "ending";
 
         WAudio audio = go.AddComponent<WAudio>();
         audio.game = game;
@@ -59,7 +62,7 @@ public static class StartScenes
         return new WSoundEffect { clips = new[] { Make.Clip(name, 0.3f) } };
     }
 
-    static WMultiInput Keys(params KeyCode[] keys)
+    public static WMultiInput Keys(params KeyCode[] keys)
     {
         WButton[] buttons = new WButton[keys.Length];
         for (int i = 0; i < keys.Length; i++)

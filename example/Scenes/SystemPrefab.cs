@@ -127,13 +127,11 @@ public static class SystemPrefab
 
         // The modes' objects: Init keeps the one the game mode needs (their contents are their own
         // issues'; blank parts keep their per-frame updates whole until the other two are gone).
-        system.adventure = Make.Part<WNetriumAdventure>("adventure", root.transform);
-        system.adventure.system = system;
+        system.adventure = AdventureParts.Build(system, canvas, eventSystem);
         system.challenge = Make.Part<WNetriumChallenge>("challenge", root.transform);
         system.challenge.system = system;
         system.race = Make.Part<WNetriumRace>("race", root.transform);
         system.race.system = system;
-        Make.Fill(system.adventure.gameObject);
         Make.Fill(system.challenge.gameObject);
         Make.Fill(system.race.gameObject);
 
@@ -151,7 +149,7 @@ public static class SystemPrefab
         return b;
     }
 
-    static WSoundEffect Sound(string name, float length)
+    public static WSoundEffect Sound(string name, float length)
     {
         return new WSoundEffect { clips = new[] { Make.Clip(name, length) } };
     }
@@ -164,7 +162,7 @@ public static class SystemPrefab
         return new WLoopableBank { name = name, loops = loops };
     }
 
-    static WMenu Menu(string name, Transform parent, EventSystem es, WNetriumSystem system = null, params string[] calls)
+    public static WMenu Menu(string name, Transform parent, EventSystem es, WNetriumSystem system = null, params string[] calls)
     {
         WMenu menu = Make.Part<WMenu>(name, parent);
         menu.eventSystem = es;
