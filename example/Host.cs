@@ -67,8 +67,10 @@ public static class Host
             case "touch": Touch(arg, Mathf.Max(Num(2, 0), Frame)); break;
             case "fingers": Fingers((int)Num(1, 0), new Vector2(Num(2, 0), Num(3, 0)), Num(4, 0)); break;
             case "click":
-                Button button = Find<Button>(arg, b => b.isActiveAndEnabled && b.interactable);
-                if (button == null)
+                // With N, the Nth active button of that name (rows made from one prefab share it).
+                Button button = p.Length > 2 ? PlayerLoop.AllComponents<Button>().Where(b => b.name == arg && b.isActiveAndEnabled)
+                    .ElementAtOrDefault((int)Num(2, 1) - 1) : Find<Button>(arg, b => b.isActiveAndEnabled && b.interactable);
+                if (button == null || !button.interactable)
                     return "no active button " + arg + "\n";
                 button.onClick.Invoke();
                 Step(1);

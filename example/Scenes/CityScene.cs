@@ -63,6 +63,7 @@ public static class CityScene
         GraffitiParts.City();
         RaceParts.Checkpoints();
         CityLife.Build();
+        CityMissions.Build();
     }
 
     public static GameObject Box(string name, Vector3 position, Vector3 size, int layer)

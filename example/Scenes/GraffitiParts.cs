@@ -29,11 +29,10 @@ public static class GraffitiParts
 
     public static void City()
     {
-        Spot("spot_a", 50f, new[] { 1.5f, 0.3f, 0.7f }, new[] { 1.5f, 0.2f, 0.45f, 0.6f, 0.85f }, new[] { 2f, 0.15f, 0.35f, 0.5f, 0.65f, 0.75f, 0.9f });
-        Spot("spot_b", 75f, new[] { 1f, 0.4f, 0.8f }, new[] { 1.5f, 0.1f, 0.5f, 0.65f, 0.9f }, new[] { 2f, 0.2f, 0.4f, 0.55f, 0.85f });
-        WGraffitiSpot c = Spot("spot_c", 100f, new[] { 2f, 0.2f, 0.5f, 0.65f, 0.9f }, new[] { 2f, 0.1f, 0.4f, 0.55f, 0.8f }, new[] { 2.5f, 0.1f, 0.3f, 0.4f, 0.6f, 0.7f, 0.9f });
-        WGraffitiSpot top = Spot("spot_c_top", 100f);
-        top.transform.position += Vector3.up * 10f;
+        Spot("spot_a", new Vector3(11.9f, 6f, 50f), new[] { 1.5f, 0.3f, 0.7f }, new[] { 1.5f, 0.2f, 0.45f, 0.6f, 0.85f }, new[] { 2f, 0.15f, 0.35f, 0.5f, 0.65f, 0.75f, 0.9f });
+        Spot("spot_b", new Vector3(11.9f, 6f, 75f), new[] { 1f, 0.4f, 0.8f }, new[] { 1.5f, 0.1f, 0.5f, 0.65f, 0.9f }, new[] { 2f, 0.2f, 0.4f, 0.55f, 0.85f });
+        WGraffitiSpot c = Spot("spot_c", new Vector3(11.9f, 6f, 100f), new[] { 2f, 0.2f, 0.5f, 0.65f, 0.9f }, new[] { 2f, 0.1f, 0.4f, 0.55f, 0.8f }, new[] { 2.5f, 0.1f, 0.3f, 0.4f, 0.6f, 0.7f, 0.9f });
+        WGraffitiSpot top = Spot("spot_c_top", new Vector3(11.9f, 16f, 100f));
         c.linkedTo.Add(top);
 
         // The van: its body solid, its sprayable side a trigger reaching into the lane.
@@ -53,12 +52,12 @@ public static class GraffitiParts
     }
 
     /// <summary>
-    /// A spot on the wall face at z, facing into it, 6 up: its trigger covers the ground 13 out
-    /// and 8 either way along the wall; the rider locks 4 out at its foot, facing the wall.
+    /// A spot on a wall face that looks west, 6 up: its trigger covers the ground 13 out and 8
+    /// either way along the wall; the rider locks 4 out at its foot, facing the wall.
     /// </summary>
-    public static WGraffitiSpot Spot(string name, float z, params float[][] segments)
+    public static WGraffitiSpot Spot(string name, Vector3 position, params float[][] segments)
     {
-        GameObject go = Make.Obj(name, null, new Vector3(11.9f, 6f, z));
+        GameObject go = Make.Obj(name, null, position);
         go.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
         go.tag = "Graffiti";
         BoxCollider box = go.AddComponent<BoxCollider>();

@@ -10,5 +10,7 @@ public static class Scenes
         SceneManager.Register("mainMenu", MainMenuScene.Build);
         SceneManager.Register("city", CityScene.Build);
         SceneManager.Register("online", OnlineScene.Build);
+        SceneManager.Register("intro", StoryScenes.Intro);
+        SceneManager.Register("ending", StoryScenes.Ending);
     }
 }

@@ -128,18 +128,13 @@ public static class SystemPrefab
         Make.Label("timeUpTitle", ui.timeUp.transform, "Time up!");
         Make.Label("gameOverTitle", ui.gameOver.transform, "Game over");
 
-        // The modes' objects: Init keeps the one the game mode needs (their contents are their own
-        // issues'; blank parts keep their per-frame updates whole until the other two are gone).
-        system.adventure = Make.Part<WNetriumAdventure>("adventure", root.transform);
-        system.adventure.system = system;
+        // The modes' objects: Init keeps the one the game mode needs.
+        system.adventure = AdventureParts.Build(system, canvas, eventSystem);
         system.challenge = ChallengeParts.Challenge(system, root.transform);
         system.challenge.system = system;
         system.race = Make.Part<WNetriumRace>("race", root.transform);
         system.race.system = system;
         RaceParts.Race(system.race, camera.transform, eventSystem);
-        Make.Fill(system.adventure.gameObject);
-        Make.Fill(system.challenge.gameObject);
-        Make.Fill(system.race.gameObject);
 
         PlayerLoop.Prefab(root);
         prefab = system;
