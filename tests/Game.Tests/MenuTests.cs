@@ -72,5 +72,7 @@ public class MenuTests : GameTest
         Assert.Contains("riderName: Jae", jae);
         Assert.Contains("specialty: Specialty: Tricks", jae);
         Assert.Contains("riderName: Nat", Run("click r_prev\nscreen"));
+        Run("click r_next\nclick launch\nwait 1.5");
+        Assert.Equal("Jae(Clone)", Object.FindObjectOfType<WRider>().name);
     }
 }
