@@ -217,6 +217,18 @@ public class AdventureTests : GameTest
         a.DoMissionClear(m);
         Assert.Equal(40, a.missionInterface.clearPoints);
 
+        // Its spots are its objectives: tagged as the bar tags them, the last one ends the mission.
+        m.failIf.timeLimit = 0f;
+        a.LaunchMission(m);
+        m.spots[0].pattern.value = 1;
+        a.system.Tag(m.spots[0]);
+        Run("wait 0.1");
+        Assert.Same(m, a.currentMission);
+        m.spots[1].pattern.value = 1;
+        a.system.Tag(m.spots[1]);
+        Run("wait 0.1");
+        Assert.Null(a.currentMission);
+
         // All points, then all missions cleared, are announced.
         a.missionInterface.clearPoints = 1000;
         a.Tag(Find<WGraffitiSpot>("spotFree"));
