@@ -64,26 +64,13 @@ public static class AdventureParts
         Transform t = r.riderMenu.transform;
         r.animator = r.riderMenu.gameObject.AddComponent<Animator>();
         r.riderData = a.gameObject.AddComponent<WNetriumRiderData>();
-        r.riderData.riders = new List<WNetriumRiderDataRider>
-        {
-            MainMenuScene.Rider(a, t, 0, "Nat", new Color(1f, 0.4f, 0.2f, 1f), "Speed", 0.8f, 0.5f, 0.6f, 0.6f, true),
-            MainMenuScene.Rider(a, t, 1, "Zinnie", new Color(0.4f, 1f, 0.5f, 1f), "Graffiti", 0.6f, 0.5f, 0.6f, 0.9f, false),
-            MainMenuScene.Rider(a, t, 2, "Jae", new Color(0.3f, 0.5f, 1f, 1f), "Tricks", 0.6f, 0.7f, 0.9f, 0.5f, false),
-        };
+        r.riderData.riders = MainMenuScene.RiderList(a, t);
         foreach (WNetriumRiderDataRider rider in r.riderData.riders)
             rider.menuIcon.AddComponent<Button>().onClick.AddPersistentListener(a, "Call", rider.menuIcon.name);
         r.riderMenu.firstSelected = r.riderData.riders[0].menuIcon;
         foreach (string call in new[] { "r_next", "r_prev", "r_select" })
             Make.Button(call, t, a, "Call", call);
-        WNetriumMainMenuRiderAnim d = r.riderDetails;
-        d.parent = Make.Obj("riderDetails", t);
-        d.name = Make.Label("riderName", d.parent.transform);
-        d.specialty = Make.Label("specialty", d.parent.transform);
-        d.symbol = Make.Part<Image>("symbol", d.parent.transform);
-        d.speed = Make.Part<Image>("speed", d.parent.transform);
-        d.power = Make.Part<Image>("power", d.parent.transform);
-        d.tricks = Make.Part<Image>("tricks", d.parent.transform);
-        d.graffiti = Make.Part<Image>("graffiti", d.parent.transform);
+        MainMenuScene.RiderDetails(r.riderDetails, t);
         return a;
     }
 

@@ -103,12 +103,7 @@ public static class MainMenuScene
         t = m.riders.transform;
         WNetriumRiderData data = root.AddComponent<WNetriumRiderData>();
         menu.riderData = data;
-        data.riders = new List<WNetriumRiderDataRider>
-        {
-            Rider(menu, t, 0, "Nat", new Color(1f, 0.4f, 0.2f, 1f), "Speed", 0.8f, 0.5f, 0.6f, 0.6f, true),
-            Rider(menu, t, 1, "Zinnie", new Color(0.4f, 1f, 0.5f, 1f), "Graffiti", 0.6f, 0.5f, 0.6f, 0.9f, false),
-            Rider(menu, t, 2, "Jae", new Color(0.3f, 0.5f, 1f, 1f), "Tricks", 0.6f, 0.7f, 0.9f, 0.5f, false),
-        };
+        data.riders = RiderList(menu, t);
         m.riders.firstSelected = data.riders[0].menuIcon;
         Call("r_next", t, menu);
         Call("r_prev", t, menu);
@@ -118,16 +113,8 @@ public static class MainMenuScene
         WNetriumMainMenuAnim anim = menu.anim;
         anim.animator = root.AddComponent<Animator>();
         anim.animator.layerNames = new List<string> { "Base", "Levels", "Riders" };
-        WNetriumMainMenuRiderAnim d = anim.riderDetails;
-        d.parent = Make.Obj("riderDetails", root.transform);
-        d.parent.SetActive(false);
-        d.name = Make.Label("riderName", d.parent.transform);
-        d.specialty = Make.Label("specialty", d.parent.transform);
-        d.symbol = Make.Part<Image>("symbol", d.parent.transform);
-        d.speed = Make.Part<Image>("speed", d.parent.transform);
-        d.power = Make.Part<Image>("power", d.parent.transform);
-        d.tricks = Make.Part<Image>("tricks", d.parent.transform);
-        d.graffiti = Make.Part<Image>("graffiti", d.parent.transform);
+        RiderDetails(anim.riderDetails, root.transform);
+        anim.riderDetails.parent.SetActive(false);
 
         WNetriumScoreboards boards = root.AddComponent<WNetriumScoreboards>();
         boards.scoreboards = Scoreboards.Prefabs();
@@ -164,7 +151,31 @@ public static class MainMenuScene
         return dropdown;
     }
 
-    public static WNetriumRiderDataRider Rider(MonoBehaviour menu, Transform parent, int index, string name, Color colour,
+    /// <summary>The three riders (Nat unlocked), their icons under parent calling the menu's Call.</summary>
+    public static List<WNetriumRiderDataRider> RiderList(MonoBehaviour menu, Transform parent)
+    {
+        return new List<WNetriumRiderDataRider>
+        {
+            Rider(menu, parent, 0, "Nat", new Color(1f, 0.4f, 0.2f, 1f), "Speed", 0.8f, 0.5f, 0.6f, 0.6f, true),
+            Rider(menu, parent, 1, "Zinnie", new Color(0.4f, 1f, 0.5f, 1f), "Graffiti", 0.6f, 0.5f, 0.6f, 0.9f, false),
+            Rider(menu, parent, 2, "Jae", new Color(0.3f, 0.5f, 1f, 1f), "Tricks", 0.6f, 0.7f, 0.9f, 0.5f, false),
+        };
+    }
+
+    /// <summary>The chosen rider's name, specialty, symbol and bars.</summary>
+    public static void RiderDetails(WNetriumMainMenuRiderAnim d, Transform parent)
+    {
+        d.parent = Make.Obj("riderDetails", parent);
+        d.name = Make.Label("riderName", d.parent.transform);
+        d.specialty = Make.Label("specialty", d.parent.transform);
+        d.symbol = Make.Part<Image>("symbol", d.parent.transform);
+        d.speed = Make.Part<Image>("speed", d.parent.transform);
+        d.power = Make.Part<Image>("power", d.parent.transform);
+        d.tricks = Make.Part<Image>("tricks", d.parent.transform);
+        d.graffiti = Make.Part<Image>("graffiti", d.parent.transform);
+    }
+
+    static WNetriumRiderDataRider Rider(MonoBehaviour menu, Transform parent, int index, string name, Color colour,
         string specialty, float speed, float power, float tricks, float graffiti, bool unlocked)
     {
         GameObject icon = Make.Obj("r_" + name.ToLowerInvariant(), parent);
