@@ -13,12 +13,13 @@ public static class OnlineScene
 
     public static void Build()
     {
-        CityScene.Build();
+        // The game object first, so it wakes before the city's mode-only objects ask for its mode.
         StartScenes.Start();
         WGame game = GameObject.FindWithTag("GameController").GetComponent<WGame>();
         game.debug.sceneSpecific = true;
         game.gameMode = WGame.WGameMode.free;
         game.rider = Riders.Prefab(0);
+        CityScene.Build();
 
         WNetriumNetworkLobby lobby = Make.Part<WNetriumNetworkLobby>("Lobby");
         lobby.manager = lobby.gameObject.AddComponent<NetworkManager>();
