@@ -151,13 +151,13 @@ public static class PlayerLoop
             {
                 Debug.LogError(e.ToString());
             }
-        }
-        foreach (Animator a in Object.FindObjectsOfType<Animator>())
-        {
-            if (!a.enabled) continue;
-            foreach (Component c in a.go.comps.ToArray())
+            // An animator's IK pass follows its own update.
+            if (c is Animator a)
             {
-                if (c is MonoBehaviour m && m.notified) Send(m, "OnAnimatorIK", 0, true);
+                foreach (Component k in a.go.comps.ToArray())
+                {
+                    if (k is MonoBehaviour m && m.notified) Send(m, "OnAnimatorIK", 0, true);
+                }
             }
         }
         Starts();
