@@ -66,7 +66,7 @@ public static class CityLife
         pp.collider = Capsule(p.transform, 4f, true);
         pp.collideWith = LayerMask.GetMask("Default", "Ground");
         pp.audio = p.gameObject.AddComponent<AudioSource>();
-        pp.voice = new WSoundEffect { clips = new[] { Make.Clip("whoa", 0.5f) } };
+        pp.voice = SystemPrefab.Sound("whoa", 0.5f);
         p.anim.model = Make.Part<Animator>("model", p.transform);
         p.anim.age = 0.3f;
         return p;
@@ -105,11 +105,11 @@ public static class CityLife
         m.yells = new WSoundEffect { clips = new[] { Make.Clip("oi", 0.6f), Make.Clip("get him", 0.8f) } };
         m.recoveryMul = 4f;
         m.anim = Make.Part<Animator>("model", m.transform);
-        m.anim.clip = Clip("Run", 0.6f, "S_Step1", 0f, "S_Step2", 0.3f);
+        m.anim.clip = Riders.Clip("Run", 0.6f, true, "S_Step1", 0f, 0, "S_Step2", 0.3f, 0);
         WMookAnim ma = m.anim.gameObject.AddComponent<WMookAnim>();
         ma.mook = m;
         ma.audioSource = m.mouth;
-        ma.step1 = new WSoundEffect { clips = new[] { Make.Clip("step", 0.2f) } };
+        ma.step1 = SystemPrefab.Sound("step", 0.2f);
         ma.step2 = ma.step1;
     }
 
@@ -211,7 +211,7 @@ public static class CityLife
         }
         WVehicle bus = Vehicle<WPathedVehicle>("bus", corners[0], rider);
         Animator anim = bus.gameObject.AddComponent<Animator>();
-        anim.clip = Clip("Route", 4 * leg);
+        anim.clip = Riders.Clip("Route", 4 * leg, true);
         anim.clip.SetCurve("", typeof(Transform), "localPosition.x", x);
         anim.clip.SetCurve("", typeof(Transform), "localPosition.z", z);
         anim.AddState("Route", anim.clip, "Speed");
@@ -294,15 +294,6 @@ public static class CityLife
         c.radius = radius;
         c.height = 7f;
         c.isTrigger = trigger;
-        return c;
-    }
-
-    /// <summary>A looping blank clip; events as (function, time) pairs.</summary>
-    static AnimationClip Clip(string name, float length, params object[] events)
-    {
-        AnimationClip c = new AnimationClip(name, length, true);
-        for (int i = 0; i < events.Length; i += 2)
-            c.AddEvent(new AnimationEvent { functionName = (string)events[i], time = (float)events[i + 1] });
         return c;
     }
 }

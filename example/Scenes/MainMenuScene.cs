@@ -28,12 +28,12 @@ public static class MainMenuScene
         modules.axisDeadZone = 0.5f;
 
         WNetriumMainMenuElements m = menu.menus;
-        m.title = Menu("title", root.transform, es);
-        m.options = Menu("options", root.transform, es);
-        m.adventure = Menu("adventure", root.transform, es);
-        m.challenge = Menu("challenge", root.transform, es);
-        m.riders = Menu("riders", root.transform, es);
-        m.credits = Menu("credits", root.transform, es);
+        m.title = SystemPrefab.Menu("title", root.transform, es);
+        m.options = SystemPrefab.Menu("options", root.transform, es);
+        m.adventure = SystemPrefab.Menu("adventure", root.transform, es);
+        m.challenge = SystemPrefab.Menu("challenge", root.transform, es);
+        m.riders = SystemPrefab.Menu("riders", root.transform, es);
+        m.credits = SystemPrefab.Menu("credits", root.transform, es);
 
         Transform t = m.title.transform;
         m.title.firstSelected = Call("mode_adventure", t, menu).gameObject;
@@ -121,14 +121,6 @@ public static class MainMenuScene
         menu.scoreboards = boards;
     }
 
-    static WMenu Menu(string name, Transform parent, EventSystem es)
-    {
-        WMenu menu = Make.Part<WMenu>(name, parent);
-        menu.eventSystem = es;
-        menu.gameObject.SetActive(false);
-        return menu;
-    }
-
     static Button Call(string call, Transform parent, WNetriumMainMenu menu)
     {
         return Make.Button(call, parent, menu, "Call", call);
@@ -197,7 +189,7 @@ public static class MainMenuScene
             tricks = tricks,
             graffiti = graffiti,
             specialty = specialty,
-            selectSound = new WSoundEffect { clips = new[] { Make.Clip(name + " voice", 0.8f) } },
+            selectSound = SystemPrefab.Sound(name + " voice", 0.8f),
             audioSource = Make.Part<AudioSource>(name + "Voice", menu.transform),
         };
     }

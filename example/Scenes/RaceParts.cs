@@ -40,7 +40,7 @@ public static class RaceParts
         r.visual.tags = Make.Label("checkpointsHit", canvas);
         r.visual.score = Make.Label("raceTime", canvas);
         r.audioSource = root.AddComponent<AudioSource>();
-        r.sounds = new[] { new WSoundEffect { clips = new[] { Make.Clip("results", 0.5f) } }, new WSoundEffect { clips = new[] { Make.Clip("results done", 0.5f) } } };
+        r.sounds = new[] { SystemPrefab.Sound("results", 0.5f), SystemPrefab.Sound("results done", 0.5f) };
         Animator anim = r.visual.anim = root.AddComponent<Animator>();
         anim.updateMode = AnimatorUpdateMode.UnscaledTime;
         anim.clip = new AnimationClip("Results", 10f);

@@ -329,7 +329,7 @@ public static class Riders
 
     static RiderAudioVoiceClip Voice(string line, float probability)
     {
-        return new RiderAudioVoiceClip { clip = new WSoundEffect { clips = new[] { Make.Clip(line, 0.6f) } }, probability = probability };
+        return new RiderAudioVoiceClip { clip = SystemPrefab.Sound(line, 0.6f), probability = probability };
     }
 
     static void SetLayer(GameObject g, int layer)

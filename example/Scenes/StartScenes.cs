@@ -43,7 +43,7 @@ public static class StartScenes
         music.volumeSlider.value = 1f;
         music.titleAnim = Make.Part<Animator>("musicAnim", musicUI);
         audio.universalSounds.name = "universal";
-        audio.universalSounds.sounds = new[] { Sound("select"), Sound("swoosh"), Sound("back"), Sound("start") };
+        audio.universalSounds.sounds = new[] { SystemPrefab.Sound("select", 0.3f), SystemPrefab.Sound("swoosh", 0.3f), SystemPrefab.Sound("back", 0.3f), SystemPrefab.Sound("start", 0.3f) };
 
         WGameStuff stuff = go.AddComponent<WGameStuff>();
         game.stuff = stuff;
@@ -55,11 +55,6 @@ public static class StartScenes
     static WSong Song(string title, string artist, float length)
     {
         return new WSong { clip = Make.Clip(title, length), title = title, artist = artist, volume = 1f };
-    }
-
-    static WSoundEffect Sound(string name)
-    {
-        return new WSoundEffect { clips = new[] { Make.Clip(name, 0.3f) } };
     }
 
     public static WMultiInput Keys(params KeyCode[] keys)
