@@ -72,19 +72,9 @@ public class AnimationCurve
             + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * dt * b.inTangent;
     }
 
-    public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-    {
-        float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-        return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-    }
-
     public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
     {
         return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 
-    public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-    {
-        return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-    }
 }

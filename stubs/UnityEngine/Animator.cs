@@ -94,7 +94,6 @@ public struct AnimatorStateInfo
     public bool loop;
 
     public int nameHash { get { return fullPathHash; } }
-    public bool IsName(string name) { int h = Animator.StringToHash(name); return h == shortNameHash || h == fullPathHash; }
 }
 
 public class Animator : Behaviour, IEngineUpdate
@@ -126,8 +125,7 @@ public class Animator : Behaviour, IEngineUpdate
     [NonSerialized] Dictionary<int, bool> bools;
     [NonSerialized] List<LayerState> states;
     [NonSerialized] Vector3[] ikPos, hintPos;
-    [NonSerialized] Quaternion[] ikRot;
-    [NonSerialized] float[] ikPosW, ikRotW, hintW;
+    [NonSerialized] float[] ikPosW, hintW;
     [NonSerialized] Vector3 lookAtPos;
     [NonSerialized] float lookAtW;
 
@@ -194,7 +192,6 @@ public class Animator : Behaviour, IEngineUpdate
 
     public int layerCount { get { return layerNames.Count; } }
     public int GetLayerIndex(string name) { return layerNames.IndexOf(name); }
-    public string GetLayerName(int layer) { return layer >= 0 && layer < layerNames.Count ? layerNames[layer] : null; }
     public float GetLayerWeight(int layer) { return layer >= 0 && layer < Weights.Count ? layerWeights[layer] : 0f; }
 
     public void SetLayerWeight(int layer, float weight)
@@ -292,27 +289,18 @@ public class Animator : Behaviour, IEngineUpdate
         if (ikPos != null) return;
         ikPos = new Vector3[4];
         hintPos = new Vector3[4];
-        ikRot = new Quaternion[] { Quaternion.identity, Quaternion.identity, Quaternion.identity, Quaternion.identity };
         ikPosW = new float[4];
-        ikRotW = new float[4];
         hintW = new float[4];
     }
 
     public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { IK(); ikPos[(int)goal] = goalPosition; }
     public Vector3 GetIKPosition(AvatarIKGoal goal) { IK(); return ikPos[(int)goal]; }
     public void SetIKPositionWeight(AvatarIKGoal goal, float value) { IK(); ikPosW[(int)goal] = value; }
-    public float GetIKPositionWeight(AvatarIKGoal goal) { IK(); return ikPosW[(int)goal]; }
-    public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { IK(); ikRot[(int)goal] = goalRotation; }
-    public Quaternion GetIKRotation(AvatarIKGoal goal) { IK(); return ikRot[(int)goal]; }
-    public void SetIKRotationWeight(AvatarIKGoal goal, float value) { IK(); ikRotW[(int)goal] = value; }
-    public float GetIKRotationWeight(AvatarIKGoal goal) { IK(); return ikRotW[(int)goal]; }
     public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) { IK(); hintPos[(int)hint] = hintPosition; }
     public Vector3 GetIKHintPosition(AvatarIKHint hint) { IK(); return hintPos[(int)hint]; }
     public void SetIKHintPositionWeight(AvatarIKHint hint, float value) { IK(); hintW[(int)hint] = value; }
-    public float GetIKHintPositionWeight(AvatarIKHint hint) { IK(); return hintW[(int)hint]; }
     public void SetLookAtPosition(Vector3 lookAtPosition) { lookAtPos = lookAtPosition; }
     public Vector3 GetLookAtPosition() { return lookAtPos; }
-    public float GetLookAtWeight() { return lookAtW; }
 
     public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f)
     {

@@ -14,7 +14,6 @@ public class AudioClip : Object
         this.length = length;
     }
 
-    public static AudioClip Create(string name, float length) { return new AudioClip(name, length); }
 }
 
 public class AudioBehaviour : Behaviour
@@ -47,7 +46,6 @@ public sealed class AudioSource : AudioBehaviour, IEngineUpdate
     }
 
     public void Pause() { paused = playing; }
-    public void UnPause() { paused = false; }
 
     public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
     {

@@ -34,11 +34,6 @@ public struct Bounds : IEquatable<Bounds>
         Encapsulate(b.min);
         Encapsulate(b.max);
     }
-    public bool Intersects(Bounds b)
-    {
-        Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-        return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-    }
     // The point is clamped into the box (a point inside is returned unchanged).
     public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
 

@@ -29,7 +29,6 @@ public class Debug
     public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
     public static void LogError(object message) { Write(LogType.Error, message); }
     public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-    public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
     public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
     public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
 }

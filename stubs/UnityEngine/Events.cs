@@ -31,9 +31,6 @@ public abstract class UnityEventBase
         persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, arguments = arguments });
     }
 
-    public int GetPersistentEventCount() { return persistentCalls.Count; }
-    public void RemoveAllListeners() { listeners.Clear(); }
-
     // A GameObject target: the GameObject's own method if it has one (SetActive), else each MonoBehaviour's.
     protected void InvokePersistent(object[] dynamic)
     {

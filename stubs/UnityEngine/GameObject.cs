@@ -170,15 +170,4 @@ public sealed class GameObject : Object
         return null;
     }
 
-    public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-    public static GameObject[] FindGameObjectsWithTag(string tag)
-    {
-        List<GameObject> list = new List<GameObject>();
-        foreach (GameObject g in Live())
-        {
-            if (g.tagName == tag) list.Add(g);
-        }
-        return list.ToArray();
-    }
 }

@@ -88,7 +88,6 @@ public class Input
     public static Vector2 mouseScrollDelta { get { return scroll; } }
     public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
     public static int touchCount { get { return touchList.Length; } }
-    public static Touch GetTouch(int index) { return touchList[index]; }
     public static bool anyKey { get { return keys.held.Count > 0 || buttons.held.Count > 0; } }
     public static bool anyKeyDown { get { return keys.down.Count > 0 || buttons.down.Count > 0; } }
 
@@ -98,9 +97,6 @@ public class Input
     public static bool GetButton(string name) { return buttons.held.Contains(name); }
     public static bool GetButtonDown(string name) { return buttons.down.Contains(name); }
     public static bool GetButtonUp(string name) { return buttons.up.Contains(name); }
-    public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-    public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-    public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
     public static float GetAxisRaw(string name)
     {

@@ -16,7 +16,6 @@ public struct LayerMask
 
     // Host side: names a layer (the project's tag manager).
     public static void SetLayerName(int layer, string name) { names[layer] = name ?? ""; }
-    public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
     public static int NameToLayer(string name) { return string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(names, name); }
     public static int GetMask(params string[] layerNames)
     {

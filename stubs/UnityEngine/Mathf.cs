@@ -18,7 +18,6 @@ public struct Mathf
     public static float Tan(float f) { return (float)Math.Tan(f); }
     public static float Asin(float f) { return (float)Math.Asin(f); }
     public static float Acos(float f) { return (float)Math.Acos(f); }
-    public static float Atan(float f) { return (float)Math.Atan(f); }
     public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
     public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
     public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
@@ -29,11 +28,8 @@ public struct Mathf
     public static int Abs(int i) { return Math.Abs(i); }
     public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
     public static float Floor(float f) { return (float)Math.Floor(f); }
-    public static float Ceil(float f) { return (float)Math.Ceiling(f); }
     // Unity rounds halves to the even number.
     public static float Round(float f) { return (float)Math.Round(f); }
-    public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-    public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
     public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
     public static float Min(float a, float b) { return a < b ? a : b; }
@@ -51,18 +47,7 @@ public struct Mathf
     public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
     public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
-    public static float SmoothStep(float from, float to, float t)
-    {
-        t = Clamp01(t);
-        t = t * t * (3f - 2f * t);
-        return to * t + from * (1f - t);
-    }
     public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-    public static float PingPong(float t, float length)
-    {
-        t = Repeat(t, length * 2f);
-        return length - Abs(t - length);
-    }
     // Shortest signed difference from current to target, in -180..180.
     public static float DeltaAngle(float current, float target)
     {
@@ -73,15 +58,6 @@ public struct Mathf
     public static float MoveTowards(float current, float target, float maxDelta)
     {
         return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-    }
-    public static float MoveTowardsAngle(float current, float target, float maxDelta)
-    {
-        float d = DeltaAngle(current, target);
-        return -maxDelta < d && d < maxDelta ? target : MoveTowards(current, current + d, maxDelta);
-    }
-    public static bool Approximately(float a, float b)
-    {
-        return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
     }
     public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
     {

@@ -40,7 +40,6 @@ public static class Physics
 
     public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
     public static bool queriesHitTriggers = true;
-    static readonly int[] ignoredLayers = new int[32];
 
     class Pair
     {
@@ -50,14 +49,6 @@ public static class Physics
     }
 
     static Dictionary<(int, int), Pair> pairs = new Dictionary<(int, int), Pair>();
-
-    public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-    {
-        for (int i = 0; i < 2; i++, (layer1, layer2) = (layer2, layer1))
-        {
-            ignoredLayers[layer1] = ignore ? ignoredLayers[layer1] | 1 << layer2 : ignoredLayers[layer1] & ~(1 << layer2);
-        }
-    }
 
     public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global)
     {
@@ -102,16 +93,6 @@ public static class Physics
     public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global)
     {
         return Cast(start, end - start, 0f, (end - start).magnitude, layerMask, queryTriggerInteraction, out hitInfo);
-    }
-
-    public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = Global)
-    {
-        List<Collider> found = new List<Collider>();
-        foreach (Collider c in Live(layerMask, queryTriggerInteraction))
-        {
-            if ((c.shape.ClosestPoint(position) - position).magnitude <= radius) found.Add(c);
-        }
-        return found.ToArray();
     }
 
     // Enabled colliders of live scene objects in the mask, triggers as the query asks.
@@ -173,7 +154,7 @@ public static class Physics
                 Collider a = cols[i], b = cols[j];
                 bool trigger = a.isTrigger || b.isTrigger;
                 Vector3 n;
-                if (bi == bj || bj != null && j < i || (ignoredLayers[a.gameObject.layer] & 1 << b.gameObject.layer) != 0
+                if (bi == bj || bj != null && j < i
                     || !trigger && bi.isKinematic && (bj == null || bj.isKinematic)
                     || !ColliderShape.Touch(shapes[i], shapes[j], out n))
                 {

@@ -96,9 +96,4 @@ public class PlayerPrefs
         if (Store().Remove(key)) Save();
     }
 
-    public static void DeleteAll()
-    {
-        Store().Clear();
-        Save();
-    }
 }

@@ -19,7 +19,6 @@ public class Material : Object
 
     object Get(string key) { return props.TryGetValue(key, out object v) ? v : null; }
 
-    public bool HasProperty(string name) { return props.ContainsKey(name); }
     public void SetColor(string name, Color value) { props[name] = value; }
     public Color GetColor(string name) { return Get(name) is Color c ? c : default; }
     public void SetFloat(string name, float value) { props[name] = value; }

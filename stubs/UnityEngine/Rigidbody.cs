@@ -46,9 +46,6 @@ public class Rigidbody : Component
     public Vector3 position { get { return transform.position; } set { transform.position = value; } }
     public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-    public void MovePosition(Vector3 position) { this.position = position; }
-    public void MoveRotation(Quaternion rotation) { this.rotation = rotation; }
-
     public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
     {
         if (isKinematic) return;

@@ -30,7 +30,6 @@ public class SceneManager
     public static void Register(string name, Action builder) { builders[name] = builder; }
     public static void LoadScene(string sceneName) { pending = sceneName; }
     public static void LoadScene(string sceneName, LoadSceneMode mode) { pending = sceneName; }
-    public static Scene GetActiveScene() { return new Scene(activeSceneName); }
 
     internal static Action Builder(string name)
     {

@@ -152,32 +152,6 @@ public class Transform : Component, IEnumerable
         PlayerLoop.RefreshTree(go);
     }
 
-    public void DetachChildren()
-    {
-        foreach (Transform k in kids.ToArray()) k.SetParent(null, true);
-    }
-
-    public bool IsChildOf(Transform p)
-    {
-        for (Transform t = this; t != null; t = t.par)
-        {
-            if (t == p) return true;
-        }
-        return false;
-    }
-
-    public int GetSiblingIndex() { return par == null ? 0 : par.kids.IndexOf(this); }
-
-    public void SetSiblingIndex(int index)
-    {
-        if (par == null) return;
-        par.kids.Remove(this);
-        par.kids.Insert(Mathf.Clamp(index, 0, par.kids.Count), this);
-    }
-
-    public void SetAsFirstSibling() { SetSiblingIndex(0); }
-    public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
     // A path of child names separated by '/'; inactive children count.
     public Transform Find(string path)
     {

@@ -97,10 +97,6 @@ public struct Vector3 : IEquatable<Vector3>
         float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
         return d < 1e-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
     }
-    public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-    {
-        return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
-    }
 
     // Turns unit vector a toward unit vector b by the given radians in the plane they span.
     static Vector3 Turn(Vector3 a, Vector3 b, float radians)

@@ -36,8 +36,6 @@ public sealed class NavMeshAgent : Behaviour, IEngineUpdate
         return true;
     }
 
-    public void ResetPath() { hasDest = false; }
-
     public bool Warp(Vector3 newPosition)
     {
         pos = newPosition;

@@ -134,9 +134,4 @@ public class NetworkManager : MonoBehaviour
         if (NetworkServer.owner == this) NetworkServer.Shutdown();
     }
 
-    public void StopHost()
-    {
-        StopClient();
-        StopServer();
-    }
 }

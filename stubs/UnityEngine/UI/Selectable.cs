@@ -124,16 +124,4 @@ public class Dropdown : Selectable
         if (captionText != null) captionText.text = current < options.Count ? options[current].text : "";
     }
 
-    public void AddOptions(List<string> texts)
-    {
-        foreach (string t in texts) options.Add(new OptionData(t));
-        RefreshShownValue();
-    }
-
-    public void ClearOptions()
-    {
-        options.Clear();
-        current = 0;
-        RefreshShownValue();
-    }
 }
