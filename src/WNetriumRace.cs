@@ -87,7 +87,6 @@ public class WNetriumRace : MonoBehaviour
         WNetriumResultsStatic.sys = system;
 
         WNetriumResultsStatic.time = state.timer;
-        WNetriumResultsStatic.score = system.score;
 
         StartCoroutine(ToResults());
     }

@@ -168,7 +168,8 @@ public static class Physics
         pairs = now;
         foreach (KeyValuePair<(int, int), Pair> p in now)
         {
-            Dispatch(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
+            // A pair that an earlier message of this step switched off gets nothing more.
+            if (Live(p.Value.a) && Live(p.Value.b)) Dispatch(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
         }
         foreach (KeyValuePair<(int, int), Pair> p in before)
         {

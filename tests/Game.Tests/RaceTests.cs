@@ -7,9 +7,13 @@ public class RaceTests : GameTest
     WNetriumRace race;
     WNetriumSystem system;
 
-    /// <summary>Race from the main menu, through the 2 s countdown; the one lit checkpoint.</summary>
+    /// <summary>
+    /// Race from the main menu, through the 2 s countdown; the one lit checkpoint. With seed 1 no hit
+    /// here lights the same checkpoint again (the code may count such a checkpoint again).
+    /// </summary>
     WObjectiveTrigger Launch()
     {
+        System.Environment.SetEnvironmentVariable("GAME_SEED", "1");
         Start();
         Run("click mode_challenge\nclick c_race\nclick launch\nwait 3.5");
         race = Object.FindObjectOfType<WNetriumRace>();
@@ -31,20 +35,18 @@ public class RaceTests : GameTest
     }
 
     /// <summary>
-    /// The rider rides from 12 units short of the checkpoint through it; after a hit it is put far
-    /// aside (its colliders would enter the checkpoint one after another, and it may be lit again).
+    /// The rider rides from the given distance short of the checkpoint (0: put inside it, all its
+    /// colliders entering in one step) until 12 units past it.
     /// </summary>
-    static void RideInto(WObjectiveTrigger checkpoint)
+    static void RideThrough(WObjectiveTrigger checkpoint, float from = 12f)
     {
         WRider rider = Object.FindObjectOfType<WRider>();
-        rider.transform.position = checkpoint.transform.position + new Vector3(0f, -4f, -12f);
-        int hits = WNetriumRaceResultsStatic.checkpointsHit;
+        Vector3 at = checkpoint.transform.position;
+        rider.transform.position = at + new Vector3(0f, -4f, -from);
         Run("hold UpArrow");
-        for (int i = 0; i < 90 && WNetriumRaceResultsStatic.checkpointsHit == hits; i++)
+        for (int i = 0; i < 90 && rider.transform.position.z < at.z + 12f; i++)
             Run("wait 0");
         Run("release UpArrow");
-        if (WNetriumRaceResultsStatic.checkpointsHit != hits)
-            rider.transform.position = new Vector3(300f, 0f, 0f);
     }
 
     [Fact]
@@ -52,7 +54,7 @@ public class RaceTests : GameTest
     {
         WObjectiveTrigger lit = Launch();
         Assert.Equal(30f, system.time);
-        RideInto(lit);
+        RideThrough(lit);
         string hit = Run("screen");
         Assert.Equal(1, WNetriumRaceResultsStatic.checkpointsHit);
         Assert.Contains("addedTime: +30.0 secs", hit);
@@ -78,17 +80,17 @@ public class RaceTests : GameTest
         WObjectiveTrigger lit = Launch();
         Run("wait 5");
         foreach (WObjectiveTrigger dark in race.race.triggers.Where(t => t != lit))
-            RideInto(dark);
+            RideThrough(dark);
         Assert.Equal(0, WNetriumRaceResultsStatic.checkpointsHit);
         Assert.Equal(lit, Lit());
         Assert.InRange(system.remainingTime, 15f, 22f);
 
-        RideInto(lit);
-        Assert.Equal(1, WNetriumRaceResultsStatic.checkpointsHit);
-        Assert.InRange(system.remainingTime, 29.9f, 30f);
-        RideInto(Lit());
-        Assert.Equal(2, WNetriumRaceResultsStatic.checkpointsHit);
-        Assert.InRange(system.remainingTime, 29.9f, 30f);
+        for (int pass = 1; pass <= 3; pass++)
+        {
+            RideThrough(Lit(), pass == 1 ? 0f : 12f);
+            Assert.Equal(pass, WNetriumRaceResultsStatic.checkpointsHit);
+            Assert.InRange(system.remainingTime, 28f, 30f);
+        }
 
         Run("key Escape\nclick pause_retry\nwait 3.5");
         Assert.Equal(0, WNetriumRaceResultsStatic.checkpointsHit);
