@@ -315,7 +315,6 @@ public class WNetriumAdventure : MonoBehaviour {
         ListMissions(missions);
         system.EnableScore(false);
         AllClearCheck();
-        Call(mission.onClear);
     }
 
     public void RetryMission() {

@@ -23,7 +23,7 @@ public static class AdventureParts
         h.missionTime = Make.Label("missionTime", hud);
         h.spotCounter = Make.Label("spotCounter", hud);
         h.joinedMessage = Make.Label("joinedMessage", hud);
-        h.missionArrow = Make.Obj("missionArrow", hud).transform;
+        h.missionArrow = Make.Obj("missionArrow", system.cameras.trailRef.transform, new Vector3(0f, 4f, 12f)).transform;
         h.missionArrow.gameObject.SetActive(false);
         h.audioSource = Make.Part<AudioSource>("adventureAudio", hud);
         h.sounds = new[]

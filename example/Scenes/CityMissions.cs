@@ -1,14 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// The city's adventure, laid out on four lines from where the rider starts (mission1 at (0, 0, 15),
+/// The city's adventure, laid out round where the rider starts (mission1 at (0, 0, 15),
 /// facing +z). Missions (name order gives the save keys): mission1 "Warm-up" launches at start, has
 /// its intro talk, gates at z 60 and 100, 20 points, unlocks Zinnie. mission2 "Spot Sprint" (30, 0,
 /// 15): tag the spots at x 55 and 75 within 40 s. mission3 "Air Show" (-30, 0, 15): 20 points and
 /// Warm-up cleared, a 250 point combo within 30 s, unlocks Jae. mission4 "Grate Leap" (0, 0, -15):
 /// jump through the gate over the first grate; landing or damage fails. mission5, the boss "Tin
 /// Titan" (0, 0, 40): 60 points and Air Show cleared, its theme, the titan at z 220 with weak spots at
-/// z 70, 90 and 150 (on the rail); clearing it calls the ending. Also the free spot (-15, 0, 15), the
+/// z 70, 90 and 150 (on the rail); clearing it calls the ending. mission6 "Paint Job" (-9, 0, 21),
+/// by the van: any one of the van, sprayed, or the gate ahead at z 50. mission7 "High Score" (20,
+/// 0, -5), behind on the right: 100 points, counted on landing. Also the free spot (-15, 0, 15), the
 /// jump hint (z 30), Kite's talk on the rail (z 130; character, speaker, camera shot) and, up and
 /// right, the switch point (28, 0, 41) with its exit at (28, 0, 70). Spots here are plain ones for
 /// the missions; the rhythm bar that tags them is the graffiti's. All but the hint appear in
@@ -67,6 +69,16 @@ public static class CityMissions
         boss.boss.AddComponent<MeshRenderer>();
         foreach (float z in new[] { 70f, 90f, 150f })
             Objective(boss, new Vector3(0f, 3f, z), new Vector3(16f, 6f, 4f)).transform.SetParent(boss.boss.transform);
+
+        WNetriumMission m6 = Mission<WNetriumMission>("mission6", new Vector3(-9f, 0f, 21f), "Paint Job",
+            "Paint the van, or ride through the gate ahead.", 0, 20);
+        m6.any = true;
+        Objective(m6, new Vector3(-9f, 3f, 50f), new Vector3(16f, 6f, 4f));
+        m6.sprayables.Add(GameObject.Find("van_paint").GetComponent<WSprayable>());
+
+        WNetriumMission m7 = Mission<WNetriumMission>("mission7", new Vector3(20f, 0f, -5f), "High Score",
+            "Score 100 points.", 0, 20);
+        m7.winIf.scoreThreshold = 100;
 
         Spot("spotFree", new Vector3(-15f, 0f, 15f));
 
@@ -142,6 +154,7 @@ public static class CityMissions
     {
         float[] segment = { 1f, 0.2f, 0.8f };
         WGraffitiSpot s = GraffitiParts.Spot(name, position + Vector3.up * 6f, segment, segment, segment);
+        s.transform.SetParent(root);
         s.markManually = true;
         s.stages = Riders.Prefab(0).handling.tagging.stages;
         return s;

@@ -50,22 +50,42 @@ public class AdventureTests : GameTest
 
         string list = Run("key Escape\nclick pause_missions\nscreen");
         Assert.Contains("menus: missions\n", list);
-        Assert.Contains("missionCounter: 1 / 5\nclearPoints: 20 / 140\nspots: 0 / 6\nmissionDone(Clone): Warm-up\nmissionScore(Clone): 20\n"
-            + "mission(Clone): Spot Sprint\nmissionScore(Clone): 20\nmission(Clone): Grate Leap\nmissionScore(Clone): 30\n"
+        Assert.Contains("missionCounter: 1 / 7\nclearPoints: 20 / 180\nspots: 0 / 6\nmissionDone(Clone): Warm-up\nmissionScore(Clone): 20\n"
+            + "mission(Clone): Spot Sprint\nmissionScore(Clone): 20\nmission(Clone): Paint Job\nmissionScore(Clone): 20\n"
+            + "mission(Clone): High Score\nmissionScore(Clone): 20\nmission(Clone): Grate Leap\nmissionScore(Clone): 30\n"
             + "mission(Clone): Air Show\nmissionScore(Clone): 30\nmission(Clone): ????\nmissionScore(Clone): ????\n", list);
-        Assert.Equal("no active button mission(Clone)\n", Run("click mission(Clone) 4"));
+        Assert.Equal("no active button mission(Clone)\n", Run("click mission(Clone) 6"));
 
-        Run("click mission(Clone) 2");
+        // The arrow, in front of the rider camera, points the way from the rider to the chosen mission.
+        Run("click mission(Clone) 4\nwait 0");
         Assert.Equal(1f, Time.timeScale);
-        Assert.True(a.HUD.missionArrow.gameObject.activeSelf);
-        Assert.Same(Find<WNetriumMission>("mission4").transform, a.HUD.missionArrowTarget);
+        Transform arrow = a.HUD.missionArrow, target = Find<WNetriumMission>("mission4").transform;
+        Assert.True(arrow.gameObject.activeSelf);
+        Assert.Same(target, a.HUD.missionArrowTarget);
+        Assert.True(Vector3.Angle(arrow.forward, target.position - a.system.rider.transform.position) < 15f);
 
-        // Retry restarts the last mission at its trigger, without its talk; clearing it again adds nothing.
+        // Retry restarts the last mission at its trigger, without its talk; clearing it again adds
+        // nothing and announces no rider again.
+        a.HUD.anim.ResetTrigger("Triggers/Joined");
         Assert.Contains("missionText: Ride through both gates ahead.", Run("key Escape\nclick pause_retryMission\nwait 0.5\nscreen"));
         Assert.True(Vector3.Distance(new Vector3(0f, 0f, 15f), a.system.rider.transform.position) < 0.5f);
         Run("hold UpArrow\nwait 3.5\nrelease UpArrow");
         Assert.Null(a.currentMission);
         Assert.Equal(20, a.missionInterface.clearPoints);
+        Assert.False(Announced("Joined"));
+    }
+
+    [Fact]
+    public void AnyOneObjectiveClearsAnAnyMissionTheVanSprayed()
+    {
+        LoadFile(20, 0);
+        WNetriumMission paintJob = Find<WNetriumMission>("mission6");
+        Run("hold LeftArrow\nhold UpArrow\nwait 0.8\nrelease LeftArrow\nrelease UpArrow");
+        Assert.Same(paintJob, Adventure.currentMission);
+        Run("key Escape\nclick pause_retryMission\nwait 0.5\nhold T\nwait 2.5\nrelease T");
+        Assert.True(Find<WSprayable>("van_paint").done);
+        Assert.True(paintJob.cleared);
+        Assert.Empty(paintJob.remainingObjectives);
     }
 
     [Fact]
@@ -153,7 +173,7 @@ public class AdventureTests : GameTest
     {
         LoadFile(20, 0);
         WNetriumAdventure a = Adventure;
-        Assert.Equal(new[] { "mission1", "mission2", "mission4", "mission3", "mission5" }, a.missionsOrdered.Select(m => m.name));
+        Assert.Equal(new[] { "mission1", "mission2", "mission6", "mission7", "mission4", "mission3", "mission5" }, a.missionsOrdered.Select(m => m.name));
         WNetriumMission warmUp = Find<WNetriumMission>("mission1"), airShow = Find<WNetriumMission>("mission3");
         Assert.False(airShow.locked);
 

@@ -107,10 +107,8 @@ public class ChallengeTests : GameTest
     public void TargetAllCountsEverySpotLessTheLinkedOnesAndTheOthersAreFixed()
     {
         Launch("c_all");
-        WGraffitiSpot[] spots = Object.FindObjectsOfType<WGraffitiSpot>();
-        int linked = spots.SelectMany(s => s.linkedTo).Distinct().Count();
-        Assert.True(linked > 0);
-        Assert.Contains("spotCounter: 0/" + (spots.Length - linked), Run("screen"));
+        // The wall's spots a, b and c: c's linked top one and the adventure's spots don't count.
+        Assert.Contains("spotCounter: 0/3\n", Run("screen"));
 
         Launch("c_25");
         Assert.Contains("spotCounter: 0/25", Run("screen"));

@@ -68,7 +68,7 @@ public class StoryTests : GameTest
         Assert.Contains("no active button load2", Run("click load2"));
         Assert.False(Find<Transform>("cleared1").gameObject.activeSelf);
         string list = Run("click load1\nwait 2\nkey Escape\nclick pause_missions\nscreen");
-        Assert.Contains("missionCounter: 2 / 5\nclearPoints: 50 / ", list);
+        Assert.Contains("missionCounter: 2 / 7\nclearPoints: 50 / ", list);
         Assert.Contains("missionDone(Clone): Warm-up", list);
         Assert.Contains("missionDone(Clone): Grate Leap", list);
         Assert.True(Find<Transform>("switchPoint").gameObject.activeSelf);
