@@ -61,6 +61,15 @@ public static class Host
                 Input.SetKey(Key(arg), held.Contains(Key(arg)));
                 Step(1);
                 break;
+            case "button":
+                float seconds = 0;
+                bool timed = p.Length > 2 && float.TryParse(p[p.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
+                string buttonName = string.Join(" ", p, 1, p.Length - (timed ? 2 : 1));
+                Input.SetButton(buttonName, true);
+                Wait(Mathf.Max(seconds, Frame));
+                Input.SetButton(buttonName, false);
+                Step(1);
+                break;
             case "hold": held.Add(Key(arg)); Input.SetKey(Key(arg), true); break;
             case "release": held.Remove(Key(arg)); Input.SetKey(Key(arg), false); break;
             case "axis": Input.SetAxis(string.Join(" ", p, 1, p.Length - 2), Num(p.Length - 1, 0)); break;
@@ -179,6 +188,8 @@ public static class Host
             s.Append(dropdown.name).Append(" dropdown: ").Append(dropdown.options[dropdown.value].text).Append('\n');
         foreach (Image image in PlayerLoop.AllComponents<Image>().Where(x => x.isActiveAndEnabled && x.fillAmount < 1f))
             s.Append(image.name).Append(" fill: ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)).Append('\n');
+        foreach (StandaloneInputModule module in PlayerLoop.AllComponents<StandaloneInputModule>().Where(x => x.isActiveAndEnabled))
+            s.Append("input module: ").Append(module.horizontalAxis).Append(", ").Append(module.submitButton).Append('\n');
         return s.ToString();
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class MusicAndInputTests : GameTest
@@ -46,15 +45,18 @@ public class MusicAndInputTests : GameTest
     [Fact]
     public void MenuInputFollowsTheLastUsedDevice()
     {
+        const string keyboard = "input module: Horizontal, Submit\n", pad = "input module: Pad Horizontal, Pad Submit\n";
         Start();
-        StandaloneInputModule[] modules = Find<WInputModuleManager>("EventSystem").modules;
-        Run("axis Pad Horizontal 1\nwait 0.1\naxis Pad Horizontal 0");
-        Assert.False(modules[0].enabled);
-        Assert.True(modules[1].enabled);
-        Run("axis Horizontal 0.3\nwait 0.1");
-        Assert.True(modules[1].enabled);
-        Run("axis Horizontal -1\nwait 0.1");
-        Assert.True(modules[0].enabled);
-        Assert.False(modules[1].enabled);
+        string screen = Run("axis Pad Horizontal 1\nwait 0.1\naxis Pad Horizontal 0\nscreen");
+        Assert.Contains(pad, screen);
+        Assert.DoesNotContain(keyboard, screen);
+        Assert.DoesNotContain(keyboard, Run("axis Horizontal 0.3\nwait 0.1\nscreen"));
+        screen = Run("axis Horizontal -1\nwait 0.1\naxis Horizontal 0\nscreen");
+        Assert.Contains(keyboard, screen);
+        Assert.DoesNotContain(pad, screen);
+        screen = Run("button Pad Submit\nscreen");
+        Assert.Contains(pad, screen);
+        Assert.DoesNotContain(keyboard, screen);
+        Assert.DoesNotContain(pad, Run("button Submit\nscreen"));
     }
 }
