@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// The rider prefabs Nat, Zinnie and Jae. Units are a quarter metre (the speedometre divides by 4),
@@ -34,6 +35,8 @@ public static class Riders
         string name = names[index];
         GameObject root = Make.Obj(name);
         root.tag = "Player";
+        // Networked: the online server spawns it.
+        root.AddComponent<NetworkIdentity>();
         Rigidbody body = root.AddComponent<Rigidbody>();
         body.useGravity = false;
         body.constraints = RigidbodyConstraints.FreezeRotation;

@@ -17,6 +17,7 @@ public class OnlineTests : GameTest
         Vector3 start = GameObject.FindWithTag("Start Point").transform.position;
         Assert.True(system.allOK && system.rider.isActiveAndEnabled);
         Assert.True(Vector3.Distance(start, system.rider.transform.position) < 1f);
+        Assert.NotEqual(0u, system.rider.GetComponent<NetworkIdentity>().netId);
         Assert.DoesNotContain("time:", screen);
         Assert.Contains("speedometre:", screen);
 

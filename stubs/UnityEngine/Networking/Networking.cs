@@ -55,12 +55,18 @@ public sealed class NetworkServer
 
     public static bool active { get { return owner != null; } }
 
-    // Records the object as spawned by the server and gives it a network id.
+    // Records the object as spawned by the server and gives it a network id; one without a
+    // NetworkIdentity is refused.
     public static void Spawn(GameObject obj)
     {
         if (!active)
         {
             Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server.");
+            return;
+        }
+        if (obj.GetComponent<NetworkIdentity>() == null)
+        {
+            Debug.LogError("Spawn: " + obj + " has no NetworkIdentity, so it is not spawned.");
             return;
         }
         spawned.RemoveAll(g => g == null);
