@@ -168,13 +168,11 @@ public static class Physics
         pairs = now;
         foreach (KeyValuePair<(int, int), Pair> p in now)
         {
-            // A pair that an earlier message of this step switched off gets nothing more.
-            if (Live(p.Value.a) && Live(p.Value.b)) Dispatch(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
+            Dispatch(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
         }
         foreach (KeyValuePair<(int, int), Pair> p in before)
         {
-            // As in Unity, a collider disabled, deactivated or destroyed while touching sends no Exit.
-            if (!now.ContainsKey(p.Key) && Live(p.Value.a) && Live(p.Value.b)) Dispatch(p.Value, "Exit");
+            if (!now.ContainsKey(p.Key)) Dispatch(p.Value, "Exit");
         }
     }
 
@@ -188,8 +186,11 @@ public static class Physics
         pairs.Clear();
     }
 
+    // A pair with a collider destroyed, deactivated or disabled, also by an earlier message of this
+    // step, gets nothing: as in Unity, no Exit either.
     static void Dispatch(Pair p, string phase)
     {
+        if (!Live(p.a) || !Live(p.b)) return;
         Send(p.a, p.b, p.sa, p.sb, p.trigger, phase);
         Send(p.b, p.a, p.sb, p.sa, p.trigger, phase);
     }
