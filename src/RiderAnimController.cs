@@ -87,16 +87,18 @@ public class RiderAnimController
         // Keeps wheelRadius positive because WheelUpdate divides by it.
         wheelRadius = Mathf.Clamp(wheelRadius, 0.01f, float.PositiveInfinity);
 
-        // grab base shades
-        shades = new Color[mesh.materials.Length];
-        baseShades = new Color[mesh.materials.Length];
+        // grab base shades; without a mesh there are none, so Shade has nothing to tint.
+        int materials = mesh != null ? mesh.materials.Length : 0;
+        shades = new Color[materials];
+        baseShades = new Color[materials];
         for(int i = 0; i < shades.Length; i++)
         {
             shades[i] = Color.white;
             baseShades[i] = mesh.materials[i].GetColor("_RampAlbedo");
         }
-        // Applies the inspector tint once so materials start tinted by baseShade.
-        Shade(baseShade);
+        // Applies the inspector tint once so materials start tinted by baseShade (Shade multiplies
+        // by baseShade itself, so white is passed).
+        Shade(Color.white);
     }
 
     public void Update()

@@ -79,7 +79,6 @@ public class WIKDriver {
         Vector3 dir = grabPoint - anim.bodyPosition;
         Vector3 flatDir = WGame.Flatten(dir, tf);
         weight = Mathf.Clamp01(Vector3.Dot(tf.forward, flatDir)+cone/180f);
-        weight = 1;
         // Moves strength.y of the remaining distance toward the target per IK pass to smooth the
         // reach.
         lerpPoint = Vector3.Lerp(lerpPoint, grabPoint, strength.y);

@@ -103,7 +103,7 @@ public class WGraffiti : MonoBehaviour {
 				if(seg > ends[ends.Count-1])
 				{
 					LevelDone(rider.state.currentSpot);
-					break;
+					return;
 				}
                 if (seg > press.start-threshold && seg < press.end) {
                     canPress = true;

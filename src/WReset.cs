@@ -185,7 +185,10 @@ public class GrindableWaypoint : UnityEngine.MonoBehaviour
 				} else {
 					this.previous = branch;
 				}
-				this.CreateCollider();
+				// A backwards branch starts a rail whose first segment Setup already built.
+				if (this.capsule == null) {
+					this.CreateCollider();
+				}
 			}
 		}
 		return;

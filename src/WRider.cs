@@ -3232,10 +3232,12 @@ public class WRider : MonoBehaviour
         system.Heal(state.health);
     }
 
+    private int invulCount;
     public IEnumerator Invul(bool flash = true, float seconds = 0)
     {
-        // This makes a new enumerator, so a running Invul is not stopped by it.
-        system.StopCoroutine(Invul(true, 0f));
+        // Each Invul takes the next number; one that a newer Invul has overtaken ends without
+        // clearing invulnerability or the shade, which the newer one still holds.
+        int count = ++invulCount;
         if (seconds == 0)
         {
             seconds = handling.misc.hitInvulTime;
@@ -3243,13 +3245,14 @@ public class WRider : MonoBehaviour
         state.invulnerable = true;
         anim.Shade(new Color(0.8f, 0.1f, 0.1f, 0.75f), true);
         yield return new WaitForSeconds(seconds);
+        if (count != invulCount) yield break;
         state.invulnerable = false;
-        anim.Shade(anim.baseShade, false);
+        anim.Shade(Color.white, false);
     }
     public void EnableInvul(bool enable)
     {
         state.invulnerable = enable;
-        anim.Shade(anim.baseShade, false);
+        anim.Shade(Color.white, false);
     }
 
     public void GameOver()
@@ -3336,7 +3339,9 @@ public class WRider : MonoBehaviour
 
     public void UnitySucks()
     {
-        // The cloth is toggled and mesh colliders removed on every enable, before physics runs.
+        // The cloth is toggled and mesh colliders removed on every enable, before physics runs. A
+        // rider without a mesh (the animation controller allows one) has neither.
+        if (anim.mesh == null) return;
         Cloth ordinaryCloth = anim.mesh.GetComponent<Cloth>();
         ordinaryCloth.enabled = false;
         ordinaryCloth.enabled = true;

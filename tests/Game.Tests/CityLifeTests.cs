@@ -149,6 +149,25 @@ public class CityLifeTests : GameTest
     }
 
     [Fact]
+    public void ARiderIsTintedByItsBaseShadeOnceAndRidesWithoutAMesh()
+    {
+        // Nat's inspector values changed before a free ride: a grey tint, then no mesh.
+        Start();
+        Riders.Prefab(0).anim.baseShade = new Color(0.5f, 0.5f, 0.5f, 1f);
+        Run("click mode_free\nclick level_city\nclick launch\nwait 3.5\nhold DownArrow");
+        WRider r = Object.FindObjectOfType<WRider>();
+        Until(() => r.state.health < 100f, 6f);
+        Until(() => !r.state.invulnerable, 3f);
+        Assert.Equal(0.5f, r.anim.mesh.materials[0].GetColor("_RampAlbedo").r, 3);
+
+        Start();
+        Riders.Prefab(0).anim.mesh = null;
+        Run("click mode_free\nclick level_city\nclick launch\nwait 3.5\nhold UpArrow\nwait 1");
+        r = Object.FindObjectOfType<WRider>();
+        Assert.True(r.transform.position.z > 20f);
+    }
+
+    [Fact]
     public void PedestriansVehiclesCrowdPropsAndSunBehaveAsSet()
     {
         WRider r = Launch();
