@@ -68,8 +68,11 @@ public class WKeisatsuCar : MonoBehaviour
     {
             nav.speed = speed;
             secondaryNav.destination = target.position;
-            // corners[0] is the first point of the secondary agent's path toward the target.
-            Vector3 nextPos = secondaryNav.path.corners[0];
+            // corners[0] is the first point of the secondary agent's path toward the target. While
+            // that path is still pending or can't be built it has no corners, and the car heads for
+            // the target itself.
+            Vector3[] corners = secondaryNav.path.corners;
+            Vector3 nextPos = corners.Length > 0 ? corners[0] : target.position;
             Vector3 dirToCorner = nextPos- nav.nextPosition;
             dirToCorner = dirToCorner.normalized;
             Vector3 relativeDirToCorner = car.transform.InverseTransformVector(dirToCorner);

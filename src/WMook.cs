@@ -180,10 +180,12 @@ public class WMook : MonoBehaviour
     }
     public void Reset()
     {
+        // A grab in progress is thrown off first (ThrownOff does nothing otherwise), so the rider
+        // is released and no later rider is grabbed without contact.
+        if (target != null) ThrownOff();
         target = null;
         nav.Warp(basePos);
         transform.rotation = baseRot;
-        // tired and grab are left as they are.
         energy = baseEnergy;
     }
 }

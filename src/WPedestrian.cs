@@ -159,8 +159,13 @@ public class WPedestrian : MonoBehaviour
         // The step is divided by 60, which assumes about 60 physics steps a second.
         tf.position = Vector3.MoveTowards(tf.position, pBounds.center, dist/60);
         anim.Walk(dist);
-        // Reaching the target exactly is what moves the pedestrian on to the next waypoint.
-        if(tf.position == pBounds.center)ChangeWaypoint();
+        // Reaching the target exactly is what moves the pedestrian on to the next waypoint. Reaching
+        // the retrace point after a dodge sends it on to the waypoint it was walking to.
+        if(tf.position == pBounds.center)
+        {
+            if(nextPoint != null && tf.position != nextPoint.position) Diff();
+            else ChangeWaypoint();
+        }
     }
 
     void Dodge(Transform player)

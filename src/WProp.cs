@@ -23,9 +23,9 @@ public class WProp : MonoBehaviour
         {
             if (r.gameObject.tag == "Player")
             {
-                // The collision impulse is taken off the player's velocity on enter and on every
-                // step of contact.
-                r.velocity -= contact.impulse;
+                // The collision impulse, over the body's mass, is taken off the player's velocity on
+                // enter and on every step of contact.
+                r.velocity -= contact.impulse / r.mass;
             }
         }
     }

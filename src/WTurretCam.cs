@@ -36,7 +36,7 @@ public class WTurretCam : MonoBehaviour
     public bool TestSight(Transform eye, Transform other)
     {
         return ((1 << other.gameObject.layer) | see) == see &&
-            !Physics.Linecast(eye.position, other.position, ~(1 << see));
+            !Physics.Linecast(eye.position, other.position, ~see);
     }
 
     private void OnTriggerEnter(Collider other)

@@ -193,7 +193,7 @@ public virtual void Drive()
   
   // determine hazard 
 
-  if(vel.sqrMagnitude * WGame.DeltaTimesSixty() * 60.0f > 
+  if(state == s_driving && vel.sqrMagnitude * WGame.DeltaTimesSixty() * 60.0f > 
      properties.crashSpeed * properties.crashSpeed)
      properties.hazardCollider.tag = "Hazard";
   else
@@ -203,8 +203,9 @@ public virtual void Drive()
 
   float tPitch = Mathf.Lerp(1.0f,properties.enginePitch,vel.sqrMagnitude);
 
-  properties.engine.pitch = Mathf.Lerp(properties.engine.pitch,tPitch,
-     properties.pathSmoothing);
+  if(properties.engine)
+     properties.engine.pitch = Mathf.Lerp(properties.engine.pitch,tPitch,
+        properties.pathSmoothing);
 
 }
 

@@ -96,6 +96,17 @@ public class CityLifeTests : GameTest
         Assert.Empty(r.state.grabbedBy);
         Assert.False(mook.sight.enabled);
         Assert.InRange(mook.energy, 5f, 5.2f);
+
+        // Reset while grabbing lets the rider go, and the mook grabs no one without contact.
+        r = Launch();
+        mook = Find<WMook>("mook");
+        Run("hold LeftArrow");
+        Until(() => mook.target != null);
+        Run("release LeftArrow\nhold RightArrow\nwait 0.5\nrelease RightArrow");
+        Until(() => r.state.grabbedBy.Count > 0, 3f);
+        mook.Reset();
+        Assert.False(mook.grab);
+        Assert.Empty(r.state.grabbedBy);
     }
 
     [Fact]
@@ -146,6 +157,21 @@ public class CityLifeTests : GameTest
         Until(() => bullet.gameObject.activeSelf, 2f);
         Assert.Null(bullet.transform.parent);
         Assert.Single(Object.FindObjectsOfType<WProjectile>());
+    }
+
+    [Fact]
+    public void AWalkerThatDodgedWalksBackThenOnToTheWaypointItWasWalkingTo()
+    {
+        Launch();
+        Transform walker = Find<Transform>("pedWalker");
+        // The rider meets the walker at z 21 on its way up to its far end, z 50, and rides away.
+        Run("wait 5.7\nhold LeftArrow");
+        Until(() => walker.position.x != -80f, 4f);
+        Run("release LeftArrow\nhold RightArrow\nwait 2\nrelease RightArrow");
+        float lowest = walker.position.z;
+        Until(() => { lowest = Mathf.Min(lowest, walker.position.z); return walker.position.z > 47f; }, 12f);
+        Assert.InRange(lowest, 20f, 22f);
+        Assert.True(walker.position.z > 47f);
     }
 
     [Fact]
