@@ -115,6 +115,7 @@ public class WDialogueWindow : MonoBehaviour
     }
 
     public virtual void Play(WDialogue dialogue) {
+        Open();
         StartCoroutine(Play(dialogue, false));
     }
 

@@ -105,9 +105,8 @@ public class WKeisatsuCar : MonoBehaviour
                 nav.destination = -car.transform.forward;
                 car.Align(-nav.velocity);
                 yield return null;
-                // Counts fixedDeltaTime per yielded frame, so the back-up phase lasts roughly one
-                // second only at a fixed-step frame rate.
-                time += Time.fixedDeltaTime;
+                // Counts each yielded frame's time, so the back-up phase lasts one second.
+                time += Time.deltaTime;
             }
             // Holds the car in place until its speed falls below about 0.39 (sqrMagnitude 0.15).
             while (nav.velocity.sqrMagnitude > 0.15f)

@@ -57,8 +57,10 @@ public class WMenu : MonoBehaviour
     }
     public static void Back()
     {
+        // Needs a non-empty stack; the first menu opened pushes the then-null currentMenu, so
+        // there is nothing to go back to from it and it stays open.
+        if (previousMenus[previousMenus.Count - 1] == null) return;
         currentMenu.Close();
-        // Needs a non-empty stack; the first menu opened pushes the then-null currentMenu.
         previousMenus[previousMenus.Count - 1].Open(true);
         previousMenus.RemoveAt(previousMenus.Count - 1);
     }

@@ -70,9 +70,9 @@ public class WNetriumLeaderboard : MonoBehaviour
         }
 
         // A score is only submitted on the first pass, and only when the board is empty or the
-        // score beats the entry at the clamped last index. The recursive call then refreshes the
-        // board with addScore true.
-        if (!addScore && (scoreList.Length == 0 || score > scoreList[Mathf.Clamp((scoreList.Length - 1), 0, scores.Length)].score))
+        // score beats the last shown entry. The recursive call then refreshes the board with
+        // addScore true.
+        if (!addScore && (scoreList.Length == 0 || score > scoreList[Mathf.Clamp((scoreList.Length - 1), 0, scores.Length - 1)].score))
         {
             StartCoroutine(GetScores(true));
         }

@@ -398,7 +398,7 @@ public class WNetriumMission : MonoBehaviour
     public void Shuffle()
     {
         // The mission is shown with a 50% chance, and only if it is not already clear.
-        Enable(Random.Range(0, 2) == 1 && !ClearCheck());
+        Enable(Random.Range(0, 2) == 1 && !cleared);
     }
 
     public void SortObjectives(Vector3 from)

@@ -45,7 +45,7 @@ public class WNetriumRaceResults : MonoBehaviour
     public IEnumerator UpdateScoreDisplay()
     {
         // Counts up over 10 seconds of unscaled time, so it still runs when timeScale is 0.
-        for (float i = 0f; i < 10f; i += Time.fixedUnscaledDeltaTime)
+        for (float i = 0f; i < 10f; i += Time.unscaledDeltaTime)
         {
             // Casting to int drops the fraction during the count, so the display shows .00 until
             // the last line sets the exact time.

@@ -62,9 +62,9 @@ public class WNetriumResults : MonoBehaviour
     {
         float time = WNetriumResultsStatic.time;
 
-        // Steps by the unscaled fixed delta, so the 10 second count still advances after SlowTime
+        // Steps by the unscaled frame time, so the 10 second count still advances after SlowTime
         // has set timeScale to 0.
-        for(float i=0f; i < 10f; i += Time.fixedUnscaledDeltaTime)
+        for(float i=0f; i < 10f; i += Time.unscaledDeltaTime)
         {
             string display;
             if(minutes)

@@ -731,7 +731,7 @@ public class WNetriumSystem : MonoBehaviour
             yield return null;
 
             // Unscaled time is used because scaled time slows down as timeScale drops.
-            t -= Time.fixedUnscaledDeltaTime / over;
+            t -= Time.unscaledDeltaTime / over;
         }
 
         Time.timeScale = 0f;

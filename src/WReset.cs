@@ -974,11 +974,11 @@ public class WMusic
 	public System.Collections.IEnumerator FadeOut(float over = 3f)
 	{
 		float startVolume = this.source.volume;
-		float remaining = startVolume;
+		float remaining = 1f;
 		while (remaining > 0f) {
 			this.source.volume = UnityEngine.Mathf.Lerp(0f, startVolume, remaining);
 			yield return null;
-			remaining -= UnityEngine.Time.fixedUnscaledDeltaTime / over;
+			remaining -= UnityEngine.Time.unscaledDeltaTime / over;
 		}
 		// Stop disables the music, so Update does not start another track after the fade.
 		this.Stop();

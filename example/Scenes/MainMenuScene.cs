@@ -53,6 +53,8 @@ public static class MainMenuScene
             item.menu = menu;
             item.callOnSelect = "sound1";
         }
+        // Its back button hides the level select again.
+        Call("backToMain", levels, menu);
         menu.levels = new[]
         {
             new WNetriumLevel { sceneName = "city", forceMode = true, mode = WGame.WGameMode.free },

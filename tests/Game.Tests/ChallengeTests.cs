@@ -55,7 +55,7 @@ public class ChallengeTests : GameTest
         Assert.DoesNotContain("score: ", results);
         Assert.DoesNotContain("menus: cleared(Clone), results", results);
         Assert.Contains("menus: cleared(Clone), results", Run("wait 2\nscreen"));
-        Assert.Contains("resultTime: " + time, Run("wait 8\nscreen"));
+        Assert.Contains("resultTime: " + time, Run("wait 10\nscreen"));
         Assert.Equal(0f, Time.timeScale);
 
         string board = Run("click leaderboard\nscreen");

@@ -17,6 +17,8 @@ public class MenuTests : GameTest
         Assert.Contains("menus: credits", credits);
         Assert.Contains("creditsText:", credits);
         Assert.Contains("menus: title", Run("click back\nscreen"));
+        // Back from the level select on the title, the first menu: the title stays.
+        Assert.Contains("menus: title", Run("click mode_free\nclick backToMain\nscreen"));
         Run("click quit");
         Assert.True(Host.Quit);
     }
