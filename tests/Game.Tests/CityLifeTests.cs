@@ -76,16 +76,23 @@ public class CityLifeTests : GameTest
         Assert.Equal(stopped, car.transform.position);
     }
 
-    [Fact]
-    public void MookGrabsASlowRiderIsThrownOffByAJumpAndRests()
+    /// <summary>A free ride left until the mook spots the rider, who then slows down and is grabbed.</summary>
+    WMook GrabbedByTheMook(out WRider r)
     {
-        WRider r = Launch();
+        WRider rider = r = Launch();
         WMook mook = Find<WMook>("mook");
         Run("hold LeftArrow");
         Until(() => mook.target != null);
-        Assert.Equal(r, mook.target);
         Run("release LeftArrow\nhold RightArrow\nwait 0.5\nrelease RightArrow");
-        Until(() => r.state.grabbedBy.Count > 0, 3f);
+        Until(() => rider.state.grabbedBy.Count > 0, 3f);
+        return mook;
+    }
+
+    [Fact]
+    public void MookGrabsASlowRiderIsThrownOffByAJumpAndRests()
+    {
+        WMook mook = GrabbedByTheMook(out WRider r);
+        Assert.Equal(r, mook.target);
         Assert.True(mook.grab);
         Assert.Equal(mook, r.state.grabbedBy[0]);
         Assert.Equal(mook.transform, r.anim.uveyes.overrideTarget);
@@ -97,13 +104,8 @@ public class CityLifeTests : GameTest
         Assert.False(mook.sight.enabled);
         Assert.InRange(mook.energy, 5f, 5.2f);
 
-        // Reset while grabbing lets the rider go, and the mook grabs no one without contact.
-        r = Launch();
-        mook = Find<WMook>("mook");
-        Run("hold LeftArrow");
-        Until(() => mook.target != null);
-        Run("release LeftArrow\nhold RightArrow\nwait 0.5\nrelease RightArrow");
-        Until(() => r.state.grabbedBy.Count > 0, 3f);
+        // Reset while grabbing lets the rider go.
+        mook = GrabbedByTheMook(out r);
         mook.Reset();
         Assert.False(mook.grab);
         Assert.Empty(r.state.grabbedBy);
