@@ -1,9 +1,11 @@
-public class Grindable : UnityEngine.MonoBehaviour
+using UnityEngine;
+
+public class Grindable : MonoBehaviour
 {
-	[UnityEngine.RangeAttribute(-1f, 1f)]
+	[Range(-1f, 1f)]
 	public float bias;
 
-	public UnityEngine.Transform[] waypoints;
+	public Transform[] waypoints;
 
 	private bool[] overridden;
 
@@ -13,7 +15,7 @@ public class Grindable : UnityEngine.MonoBehaviour
 
 	public float gravity;
 
-	public Grindable.RailMaterial material;
+	public RailMaterial material;
 
 	public Grindable stitchTo;
 
@@ -21,66 +23,64 @@ public class Grindable : UnityEngine.MonoBehaviour
 
 	public Grindable()
 	{
-		this.thickness = 0.5f;
-		this.friction = 1f;
-		this.gravity = 1f;
-		return;
+		thickness = 0.5f;
+		friction = 1f;
+		gravity = 1f;
 	}
 
 	private void Awake()
 	{
 		// An empty rail skips setup entirely, which leaves overridden null.
-		if (!(this.waypoints.Length <= 0))
+		if (waypoints.Length > 0)
 		{
-			this.Setup();
+			Setup();
 		}
-		return;
 	}
 
 	private void Setup()
 	{
-		this.overridden = new bool[this.waypoints.Length];
+		overridden = new bool[waypoints.Length];
 		int i = 0;
-		while (i < this.waypoints.Length) {
-			GrindableWaypoint existing = this.waypoints[i].gameObject.GetComponent<GrindableWaypoint>();
-			if (!(existing == null)) {
-				this.overridden[i] = true;
+		while (i < waypoints.Length) {
+			GrindableWaypoint existing = waypoints[i].gameObject.GetComponent<GrindableWaypoint>();
+			if (existing != null) {
+				overridden[i] = true;
 			} else {
-				this.waypoints[i].gameObject.AddComponent<GrindableWaypoint>();
+				waypoints[i].gameObject.AddComponent<GrindableWaypoint>();
 			}
-			i = (i + 1);
+			i++;
 		}
-		Grindable.RailMaterial currentMaterial = this.material;
+		RailMaterial currentMaterial = material;
 		int index = 0;
 		// The last waypoint is never "current" in this loop, so it gets no next, length or
 		// collider here.
-		while (index < (this.waypoints.Length - 1)) {
-			UnityEngine.Transform current = this.waypoints[index];
-			UnityEngine.Transform following = this.waypoints[(index + 1)];
+		while (index < waypoints.Length - 1) {
+			Transform current = waypoints[index];
+			Transform following = waypoints[index + 1];
 			// Dividing local by lossy scale per axis cancels the parents' scale, so the waypoint
 			// ends with a world scale of about 1 and the capsule sizes built from world distances
 			// stay in world units. For example, a parent scale of 2 and a local scale of 1 give a
 			// lossy scale of 2, so the local scale becomes 0.5. A zero lossy axis divides by zero.
-			UnityEngine.Vector3 scale = new UnityEngine.Vector3((current.localScale.x / current.lossyScale.x), (current.localScale.y / current.lossyScale.y), (current.localScale.z / current.lossyScale.z));
+			Vector3 scale = new Vector3(current.localScale.x / current.lossyScale.x, current.localScale.y / current.lossyScale.y, current.localScale.z / current.lossyScale.z);
 			current.localScale = scale;
-			float distance = UnityEngine.Vector3.Distance(current.position, following.position);
+			float distance = Vector3.Distance(current.position, following.position);
 			GrindableWaypoint waypoint = current.gameObject.GetComponent<GrindableWaypoint>();
 			if (index > 0) {
-				waypoint.previous = this.waypoints[(index - 1)].GetComponent<GrindableWaypoint>();
+				waypoint.previous = waypoints[index - 1].GetComponent<GrindableWaypoint>();
 			}
 			waypoint.next = following.GetComponent<GrindableWaypoint>();
 			waypoint.length = distance;
 			// Waypoints that already carried a GrindableWaypoint keep their own settings. Only a
 			// thickness of zero or less falls back to the rail's value.
-			if (!this.overridden[index]) {
-				waypoint.thickness = this.thickness;
-				waypoint.friction = this.friction;
-				waypoint.gravity = this.gravity;
-				waypoint.bias = this.bias;
+			if (!overridden[index]) {
+				waypoint.thickness = thickness;
+				waypoint.friction = friction;
+				waypoint.gravity = gravity;
+				waypoint.bias = bias;
 				waypoint.material = currentMaterial;
 			} else {
 				if (waypoint.thickness <= 0f) {
-					waypoint.thickness = this.thickness;
+					waypoint.thickness = thickness;
 				}
 				// An overriding waypoint with changeThroughout passes its material on to every
 				// later non-overriding segment.
@@ -90,39 +90,38 @@ public class Grindable : UnityEngine.MonoBehaviour
 			}
 			// Only when the last waypoint repeats the first does the rail close into a loop. The
 			// first waypoint then links back to the final segment.
-			if (waypoint.next.gameObject == this.waypoints[0].gameObject) {
-				this.waypoints[0].gameObject.GetComponent<GrindableWaypoint>().previous = waypoint;
+			if (waypoint.next.gameObject == waypoints[0].gameObject) {
+				waypoints[0].gameObject.GetComponent<GrindableWaypoint>().previous = waypoint;
 			}
 			waypoint.CreateCollider();
-			index = (index + 1);
+			index++;
 		}
-		if (this.stitchTo != null) {
-			if (this.stitchTo.waypoints.Length > 0) {
-				UnityEngine.Transform stitchFrom;
-				UnityEngine.Transform stitchTarget;
-				bool twoPoints = this.stitchTo.waypoints.Length == 2;
-				if (this.stitchBackwards) {
-					stitchFrom = this.waypoints[0];
+		if (stitchTo != null) {
+			if (stitchTo.waypoints.Length > 0) {
+				Transform stitchFrom;
+				Transform stitchTarget;
+				bool twoPoints = stitchTo.waypoints.Length == 2;
+				if (stitchBackwards) {
+					stitchFrom = waypoints[0];
 					// When stitching backwards into a two-point rail, the link goes to its first
 					// waypoint rather than its last.
 					if (twoPoints) {
-						stitchTarget = this.stitchTo.waypoints[0];
+						stitchTarget = stitchTo.waypoints[0];
 					} else {
-						stitchTarget = this.stitchTo.waypoints[(this.stitchTo.waypoints.Length - 1)];
+						stitchTarget = stitchTo.waypoints[stitchTo.waypoints.Length - 1];
 					}
 				} else {
-					stitchTarget = this.stitchTo.waypoints[0];
-					stitchFrom = this.waypoints[(this.waypoints.Length - 1)];
+					stitchTarget = stitchTo.waypoints[0];
+					stitchFrom = waypoints[waypoints.Length - 1];
 				}
 				GrindableWaypoint endpoint = stitchFrom.GetComponent<GrindableWaypoint>();
 				endpoint.branchInto = stitchTarget;
 				endpoint.changeThroughout = true;
-				if (this.stitchBackwards) {
+				if (stitchBackwards) {
 					endpoint.branchBackwards = true;
 				}
 			}
 		}
-		return;
 	}
 
 	public enum RailMaterial

@@ -1,26 +1,22 @@
-public class IfPlatform : UnityEngine.MonoBehaviour
-{
-	public UnityEngine.RuntimePlatform[] platforms;
+using UnityEngine;
 
-	public IfPlatform()
-	{
-		return;
-	}
+public class IfPlatform : MonoBehaviour
+{
+	public RuntimePlatform[] platforms;
 
 	private void Start()
 	{
 		bool matches = false;
 		int i = 0;
 		// An empty platform list always deactivates the object.
-		while (i < this.platforms.Length) {
-			if (UnityEngine.Application.platform == this.platforms[i]) {
+		while (i < platforms.Length) {
+			if (Application.platform == platforms[i]) {
 				matches = true;
 				break;
 			} else {
-				i = (i + 1);
+				i++;
 			}
 		}
-		this.gameObject.SetActive(matches);
-		return;
+		gameObject.SetActive(matches);
 	}
 }

@@ -1,13 +1,10 @@
-public class PreStart : UnityEngine.MonoBehaviour
-{
-	public PreStart()
-	{
-		return;
-	}
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
+public class PreStart : MonoBehaviour
+{
 	private void Awake()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("start");
-		return;
+		SceneManager.LoadScene("start");
 	}
 }

@@ -1,48 +1,40 @@
+using UnityEngine;
+
 /// <summary>
 /// These methods are called by name from animation events, so renaming them breaks the clips that
 /// use them.
 /// </summary>
-public class RiderAnim : UnityEngine.MonoBehaviour
+public class RiderAnim : MonoBehaviour
 {
 	public WRider rider;
 
 	private float stride;
 
-	public RiderAnim()
-	{
-		return;
-	}
-
 	private void DashWindow(float seconds)
 	{
-		this.rider.DashWindow(seconds);
-		return;
+		rider.DashWindow(seconds);
 	}
 
 	private void DashEnd()
 	{
-		this.rider.DashWindow(0f);
-		return;
+		rider.DashWindow(0f);
 	}
 
 	private void Stride(int side)
 	{
-		this.rider.Stride(side);
-		this.stride = ((float)side);
-		return;
+		rider.Stride(side);
+		stride = side;
 	}
 
 	private void Crouch(int crouch)
 	{
 		bool crouching = crouch > 0;
-		this.rider.Crouch(crouching);
-		return;
+		rider.Crouch(crouching);
 	}
 
 	private void Dust(float seconds)
 	{
-		this.rider.DustOverSeconds(seconds, 0);
-		return;
+		rider.DustOverSeconds(seconds, 0);
 	}
 
 	/// <summary>
@@ -51,35 +43,30 @@ public class RiderAnim : UnityEngine.MonoBehaviour
 	/// </summary>
 	private void S_Ride_L()
 	{
-		if (this.stride == -1f) {
-			this.rider.S_Ride(-1);
+		if (stride == -1f) {
+			rider.S_Ride(-1);
 		}
-		return;
 	}
 
 	private void S_Ride_R()
 	{
-		if (this.stride == 1f) {
-			this.rider.S_Ride(1);
+		if (stride == 1f) {
+			rider.S_Ride(1);
 		}
-		return;
 	}
 
 	private void S_Spin()
 	{
-		this.rider.sound.Play(this.rider.sound.s_spin, this.rider.sound.sources.body);
-		return;
+		rider.sound.Play(rider.sound.s_spin, rider.sound.sources.body);
 	}
 
 	private void S_Whoosh_1()
 	{
-		this.rider.sound.Play(this.rider.sound.s_whoosh1, this.rider.sound.sources.body);
-		return;
+		rider.sound.Play(rider.sound.s_whoosh1, rider.sound.sources.body);
 	}
 
 	private void S_Whoosh_2()
 	{
-		this.rider.sound.Play(this.rider.sound.s_whoosh2, this.rider.sound.sources.body);
-		return;
+		rider.sound.Play(rider.sound.s_whoosh2, rider.sound.sources.body);
 	}
 }

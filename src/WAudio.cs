@@ -1,69 +1,70 @@
-public class WAudio : UnityEngine.MonoBehaviour
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class WAudio : MonoBehaviour
 {
 	public WGame game;
 
-	public UnityEngine.AudioSource self;
+	public AudioSource self;
 
 	public WMusic music;
 
 	public WSoundBank universalSounds;
 
-	[UnityEngine.HideInInspector]
+	[HideInInspector]
 	public WSong currentSong;
 
-	[UnityEngine.HideInInspector]
+	[HideInInspector]
 	public float sfxVolume;
 
 	public WAudio()
 	{
-		this.sfxVolume = 0.5f;
-		return;
+		sfxVolume = 0.5f;
 	}
 
 	private void Update()
 	{
-		this.music.Update();
-		return;
+		music.Update();
 	}
 
-	public static void PlaySound(WSoundEffect sound, UnityEngine.Vector3 position)
+	public static void PlaySound(WSoundEffect sound, Vector3 position)
 	{
-		if ((sound != null) && (sound.clips.Length > 0)) {
+		if (sound != null && sound.clips.Length > 0) {
 			int clipIndex = WGame.RandomBut(0, sound.clips.Length, sound.currentClip);
 			// With a single clip, the stored index is left as it is.
 			if (sound.clips.Length > 1) {
 				sound.currentClip = clipIndex;
 			}
-			UnityEngine.AudioSource.PlayClipAtPoint(sound.clips[clipIndex], position, sound.volume);
+			AudioSource.PlayClipAtPoint(sound.clips[clipIndex], position, sound.volume);
 		}
-		return;
 	}
 
 	public void PlaySound(WSoundEffect sound)
 	{
-		if ((sound == null) || (sound.clips.Length <= 0)) {
+		if (sound == null || sound.clips.Length <= 0) {
 			return;
 		} else {
-			float oldVolume = this.self.volume;
-			float oldPitch = this.self.pitch;
+			float oldVolume = self.volume;
+			float oldPitch = self.pitch;
 			// PlayOneShot scales by the source volume, so it is set to 1 to let sound.volume apply
 			// on its own. Both volume and pitch are restored afterwards.
-			this.self.volume = 1f;
-			this.self.pitch = sound.pitch;
+			self.volume = 1f;
+			self.pitch = sound.pitch;
 			int clipIndex = WGame.RandomBut(0, sound.clips.Length, sound.currentClip);
 			if (sound.clips.Length > 1) {
 				sound.currentClip = clipIndex;
 			}
-			this.self.PlayOneShot(sound.clips[clipIndex], sound.volume);
-			this.self.volume = oldVolume;
-			this.self.pitch = oldPitch;
-			return;
+			self.PlayOneShot(sound.clips[clipIndex], sound.volume);
+			self.volume = oldVolume;
+			self.pitch = oldPitch;
 		}
 	}
 
-	public static void PlaySound(WSoundEffect sound, UnityEngine.AudioSource source = null)
+	public static void PlaySound(WSoundEffect sound, AudioSource source = null)
 	{
-		if ((source == null) || ((sound == null) || (sound.clips.Length <= 0))) {
+		if (source == null || sound == null || sound.clips.Length <= 0) {
 			return;
 		} else {
 			float oldVolume = source.volume;
@@ -77,11 +78,10 @@ public class WAudio : UnityEngine.MonoBehaviour
 			source.PlayOneShot(sound.clips[clipIndex], sound.volume);
 			source.volume = oldVolume;
 			source.pitch = oldPitch;
-			return;
 		}
 	}
 
-	public static void PlayInterruptible(WSoundEffect sound, UnityEngine.AudioSource source = null)
+	public static void PlayInterruptible(WSoundEffect sound, AudioSource source = null)
 	{
 		if (source == null) {
 			return;
@@ -100,15 +100,13 @@ public class WAudio : UnityEngine.MonoBehaviour
 				source.volume = sound.volume;
 				source.pitch = sound.pitch;
 				source.Play();
-				return;
 			}
 		}
 	}
 
 	public void ChangeMusicVolume(float v)
 	{
-		this.music.ChangeVolume(v);
-		return;
+		music.ChangeVolume(v);
 	}
 }
 
@@ -119,18 +117,18 @@ public class WMusic
 
 	public bool play;
 
-	public UnityEngine.AudioSource source;
+	public AudioSource source;
 
-	public System.Collections.Generic.List<WSong> playlist;
+	public List<WSong> playlist;
 
-	[UnityEngine.RangeAttribute(0f, 1f)]
+	[Range(0f, 1f)]
 	public float volume;
 
-	public UnityEngine.Animator titleAnim;
+	public Animator titleAnim;
 
-	public UnityEngine.UI.Text title;
+	public Text title;
 
-	public UnityEngine.UI.Text artist;
+	public Text artist;
 
 	public WMultiInput skipTrack;
 
@@ -138,7 +136,7 @@ public class WMusic
 
 	public WMultiInput volumeDown;
 
-	public UnityEngine.UI.Slider volumeSlider;
+	public Slider volumeSlider;
 
 	private float skipTrackHeldLength;
 
@@ -148,156 +146,143 @@ public class WMusic
 
 	public WMusic()
 	{
-		this.enabled = true;
-		this.play = true;
-		this.volume = 1f;
-		return;
+		enabled = true;
+		play = true;
+		volume = 1f;
 	}
 
 	public void Update()
 	{
-		if (this.enabled) {
+		if (enabled) {
 			// Tracks advance by themselves: whenever the source stops, another random song starts.
-			if (this.play && !this.source.isPlaying) {
-				this.PlayRandom();
+			if (play && !source.isPlaying) {
+				PlayRandom();
 			}
 			// Holding skip turns the volume inputs into 0.1 steps, clamped to 0..1.
-			if (this.skipTrack.IsDown()) {
+			if (skipTrack.IsDown()) {
 				// Held time is capped at 1 because it is only compared with 0.25. Unscaled time
 				// keeps this working while the game is paused.
-				this.skipTrackHeldLength = UnityEngine.Mathf.Clamp01((this.skipTrackHeldLength + UnityEngine.Time.unscaledDeltaTime));
-				this.volumeUp.Update();
-				this.volumeDown.Update();
+				skipTrackHeldLength = Mathf.Clamp01(skipTrackHeldLength + Time.unscaledDeltaTime);
+				volumeUp.Update();
+				volumeDown.Update();
 				float change = 0f;
-				if (this.volumeUp.WasPressed()) {
-					change = (change + 0.1f);
+				if (volumeUp.WasPressed()) {
+					change += 0.1f;
 				}
-				if (this.volumeDown.WasPressed()) {
-					change = (change - 0.1f);
+				if (volumeDown.WasPressed()) {
+					change -= 0.1f;
 				}
-				this.ChangeVolume(UnityEngine.Mathf.Clamp01((this.volume + change)));
+				ChangeVolume(Mathf.Clamp01(volume + change));
 				if (change != 0f) {
-					this.UpdateSlider();
+					UpdateSlider();
 				}
-				if (this.menu) {
-					this.UpdateOptionsSlider();
+				if (menu) {
+					UpdateOptionsSlider();
 				}
 			}
-			if (this.skipTrack.WasReleased()) {
+			if (skipTrack.WasReleased()) {
 				// Only a release within 0.25 s counts as a skip, so a hold used to change volume
 				// does not change the track.
-				if (this.play && this.skipTrackHeldLength < 0.25f) {
-					this.PlayRandom();
+				if (play && skipTrackHeldLength < 0.25f) {
+					PlayRandom();
 				}
-				this.skipTrackHeldLength = 0f;
+				skipTrackHeldLength = 0f;
 			}
 		}
-		return;
 	}
 
 	public void UpdateSlider()
 	{
-		this.volumeSlider.value = this.volume;
-		this.titleAnim.SetTrigger("Slider");
-		return;
+		volumeSlider.value = volume;
+		titleAnim.SetTrigger("Slider");
 	}
 
 	public void GetOptionsSlider()
 	{
-		this.menu = UnityEngine.Object.FindObjectOfType<WNetriumMainMenu>();
-		return;
+		menu = Object.FindObjectOfType<WNetriumMainMenu>();
 	}
 
 	public void UpdateOptionsSlider()
 	{
-		if ((this.menu.settings != null) && (this.menu.settings.volume != null)) {
-			this.menu.settings.volume.value = this.volume;
+		if (menu.settings != null && menu.settings.volume != null) {
+			menu.settings.volume.value = volume;
 		}
-		return;
 	}
 
 	public void Animate()
 	{
-		this.title.text = this.currentSong.title;
-		this.artist.text = this.currentSong.artist;
-		this.titleAnim.SetTrigger("Animate");
-		return;
+		title.text = currentSong.title;
+		artist.text = currentSong.artist;
+		titleAnim.SetTrigger("Animate");
 	}
 
 	public void PlayRandom()
 	{
-		this.PlaySong(WGame.RandomBut(0, this.playlist.Count, this.playlist.IndexOf(this.currentSong)));
-		return;
+		PlaySong(WGame.RandomBut(0, playlist.Count, playlist.IndexOf(currentSong)));
 	}
 
-	public void PlaySong(int s)
+	public void PlaySong(int index)
 	{
-		if (this.playlist.Count > 0) {
-			this.PlaySong(this.playlist[s]);
+		if (playlist.Count > 0) {
+			PlaySong(playlist[index]);
 		}
-		return;
 	}
 
 	public void PlaySong(WSong song)
 	{
 		// Nothing starts while music is disabled or muted, and currentSong then stays as before.
-		if (!this.enabled || (this.volume <= 0f)) {
+		if (!enabled || volume <= 0f) {
 			return;
 		} else {
-			this.source.Stop();
-			this.source.clip = song.clip;
-			this.source.volume = (song.volume * this.volume);
-			this.currentSong = song;
-			this.source.Play();
-			this.Animate();
-			return;
+			source.Stop();
+			source.clip = song.clip;
+			source.volume = song.volume * volume;
+			currentSong = song;
+			source.Play();
+			Animate();
 		}
 	}
 
 	public void ChangeVolume(float v)
 	{
-		this.volume = v;
-		UnityEngine.PlayerPrefs.SetFloat("Volume", this.volume);
-		this.UpdateVolume();
-		return;
+		volume = v;
+		PlayerPrefs.SetFloat("Volume", volume);
+		UpdateVolume();
 	}
 
 	public void UpdateVolume()
 	{
-		this.source.volume = (this.currentSong.volume * this.volume);
+		source.volume = currentSong.volume * volume;
 		// A volume of zero stops the automatic restart in Update. Raising it above zero restarts
 		// play on the next Update once the source is idle.
-		this.play = this.volume > 0f;
-		return;
+		play = volume > 0f;
 	}
 
 	public void Stop()
 	{
 		// Disabling keeps Update from restarting playback until Restart is called.
-		this.enabled = false;
-		this.source.Stop();
-		return;
+		enabled = false;
+		source.Stop();
 	}
 
 	public void Restart()
 	{
-		if (this.volume > 0f) {
-			this.enabled = true;
-			this.PlayRandom();
+		if (volume > 0f) {
+			enabled = true;
+			PlayRandom();
 		}
-		return;
 	}
 
-	public System.Collections.IEnumerator FadeOut(float over = 3f)
+	public IEnumerator FadeOut(float over = 3f)
 	{
-		float startVolume = this.source.volume;
+		float startVolume = source.volume;
 		float remaining = 1f;
 		while (remaining > 0f) {
-			this.source.volume = UnityEngine.Mathf.Lerp(0f, startVolume, remaining);
+			source.volume = Mathf.Lerp(0f, startVolume, remaining);
 			yield return null;
-			remaining -= UnityEngine.Time.unscaledDeltaTime / over;
+			remaining -= Time.unscaledDeltaTime / over;
 		}
 		// Stop disables the music, so Update does not start another track after the fade.
-		this.Stop();
+		Stop();
 	}
 }
