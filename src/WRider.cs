@@ -90,12 +90,12 @@ public class WRider : MonoBehaviour
     {
         // Init only runs if a controller is assigned and reports allOK; otherwise this object is
         // switched off.
-        bool w = false;
+        bool ok = false;
         if (system != null)
         {
             if (system.allOK)
             {
-                w = true;
+                ok = true;
             }
             else
             {
@@ -106,7 +106,7 @@ public class WRider : MonoBehaviour
         {
             Debug.LogError("Player not wired up to any game controller. Disabling.");
         }
-        if (!w)
+        if (!ok)
         {
             gameObject.SetActive(false);
         }
@@ -271,10 +271,10 @@ public class WRider : MonoBehaviour
         switch (other.tag)
         {
             case "Graffiti":
-                WGraffitiSpot w = other.GetComponent<WGraffitiSpot>();
-                if (w != null)
+                WGraffitiSpot spot = other.GetComponent<WGraffitiSpot>();
+                if (spot != null)
                 {
-                    AddSpot(w);
+                    AddSpot(spot);
                 }
                 break;
             case "Sprayable":
@@ -559,11 +559,11 @@ public class WRider : MonoBehaviour
         else
         {
             // Tagging only toggles on ground or already tagging with no action running.
-            bool leave = (state.spots.Count > 0 &&
+            bool canToggle = (state.spots.Count > 0 &&
             (state.state == s_onGround | state.state == s_Tagging) &&
             action <= 0);
             // Graffiti is entered or left only when the tag button state and the overlay disagree.
-            if (leave && (GraffitiCheck() != graffiti.onscreen))
+            if (canToggle && GraffitiCheck() != graffiti.onscreen)
             {
                 Graffiti(graffiti.onscreen);
             }
@@ -761,7 +761,7 @@ public class WRider : MonoBehaviour
 
     private bool GraffitiCheck()
     {
-        return (vinput.tag.isDown && !state.invulnerable);
+        return vinput.tag.isDown && !state.invulnerable;
     }
 
     private void GameUpdate()
@@ -855,11 +855,11 @@ public class WRider : MonoBehaviour
         {
             if (stairs)
             {
-                float s = Vector3.Dot(flat.raw, state.ground.normal);
+                float slopeSpeed = Vector3.Dot(flat.raw, state.ground.normal);
                 float volume = handling.physics.NormByCap(state.speed, handling.physics.dash) / 0.5f;
                 // Stair sound grows with speed along the slope; pitch is capped at 3.
-                float pitch = Mathf.Clamp01(volume * s) * 3;
-                volume *= s;
+                float pitch = Mathf.Clamp01(volume * slopeSpeed) * 3;
+                volume *= slopeSpeed;
                 if (volume > 0.2f)
                 {
                     if (!sound.sources.body2.isPlaying)
@@ -1096,14 +1096,14 @@ public class WRider : MonoBehaviour
         }
 
         // Falling / Landing
-        float vert = gVel.raw.y / anim.jumpLandTransitionSpeed;
-        anim.EaseOutLerp("Vel/Y", vert, 0.1f);
+        float vertSpeed = gVel.raw.y / anim.jumpLandTransitionSpeed;
+        anim.EaseOutLerp("Vel/Y", vertSpeed, 0.1f);
         anim.EaseOutLerp("Vel/XZ", gVel.speed / state.properties.speedCap, 0.3f);
         anim.EaseOutLerp("Reverse", -Vector3.Dot(transform.forward, rFlat.dir), 0.1f);
 
         anim.model.SetFloat("Stride", anim.stride);
-        anim.model.SetBool("Bools/Stride", (anim.stride == -1f));
-        anim.model.SetBool("Bools/Air", (state.state == s_inAir));
+        anim.model.SetBool("Bools/Stride", anim.stride == -1f);
+        anim.model.SetBool("Bools/Air", state.state == s_inAir);
 
         // Global
         anim.EaseOutLerpOverSeconds("Air/Air", anim.air, anim.airTransitionTime);
@@ -1190,14 +1190,14 @@ public class WRider : MonoBehaviour
         else { brake = WGame.BoolFork(state.fakie, Mathf.Clamp01(-steer.z), Mathf.Clamp01(steer.z)); }
 
         // Can step
-        canStep = (state.state == s_onGround && !grabbed && ride > 0.25f && state.jumpLandTimer < 0.75f && action == 0);
-        canDash = (canStep && gVel.speed >= handling.physics.SpeedCap(handling.physics.ground) * 0.3f);
+        canStep = state.state == s_onGround && !grabbed && ride > 0.25f && state.jumpLandTimer < 0.75f && action == 0;
+        canDash = canStep && gVel.speed >= handling.physics.SpeedCap(handling.physics.ground) * 0.3f;
 
         // Stairs - Physics is two-fold here, because a slope can look pretty similar to a stair
-        bool stairBool = stairs;
+        bool wasOnStairs = stairs;
         if (state.ground.collider != null)
         {
-            Stairs((state.state == s_onGround && state.ground.collider.tag == "Stairs"));
+            Stairs(state.state == s_onGround && state.ground.collider.tag == "Stairs");
         }
         if (state.state == s_onGround)
         {
@@ -1209,7 +1209,7 @@ public class WRider : MonoBehaviour
             {
                 // Gravity is off on stairs, so stepping onto flat floor after them needs an
                 // explicit landing once falling faster than 1.
-                if (stairBool && gVel.raw.y < -1) // Allow Floor->Stairs
+                if (wasOnStairs && gVel.raw.y < -1) // Allow Floor->Stairs
                 {
                     Land(false);
                 }
@@ -1225,18 +1225,18 @@ public class WRider : MonoBehaviour
             );
 
             // Apply dash decay in snap-to-ground
-            bool dDecay = true;
+            bool decayDash = true;
             if (stairs)
             {
-                float dp = Vector3.Dot(flat.raw, WGame.Flatten(state.ground.normal));
-                float sp = handling.physics.SpeedCap(handling.physics.dash) * 0.25f;
+                float downSpeed = Vector3.Dot(flat.raw, WGame.Flatten(state.ground.normal));
+                float keepDashSpeed = handling.physics.SpeedCap(handling.physics.dash) * 0.25f;
                 // Riding down stairs above a quarter of the dash cap keeps dash from decaying.
-                if (dp > sp)
+                if (downSpeed > keepDashSpeed)
                 {
-                    dDecay = false;
+                    decayDash = false;
                 }
             }
-            if (dDecay)
+            if (decayDash)
             {
                 decay = handling.misc.dash.ground.decay;
             }
@@ -1387,9 +1387,9 @@ public class WRider : MonoBehaviour
             }
             if (!GrindCheck())
             {
-                float gcd = handling.misc.air.groundCheckDistance * (1f - state.jumpLandTimer);
+                float checkDistance = handling.misc.air.groundCheckDistance * (1f - state.jumpLandTimer);
                 // The ground check shrinks just after a jump, so it does not land again at once.
-                if (GroundCheck(gcd, 0.75f, vertAir))
+                if (GroundCheck(checkDistance, 0.75f, vertAir))
                 {
                     Land(false);
                 }
@@ -1408,7 +1408,7 @@ public class WRider : MonoBehaviour
             RaycastHit hit;
             float camVertThreshold = handling.misc.air.cameraOffset;
             Vector3 point = selfOrbit.position + Vector3.down * (camVertThreshold * 0.5f);
-            if (Physics.Raycast(selfOrbit.position, Vector3.down, out hit, camVertThreshold, (int)handling.misc.landableLayers))
+            if (Physics.Raycast(selfOrbit.position, Vector3.down, out hit, camVertThreshold, handling.misc.landableLayers))
             {
                 point = Vector3.Lerp(selfOrbit.position, hit.point, 0.5f);
             }
@@ -1449,8 +1449,8 @@ public class WRider : MonoBehaviour
             // Maps alignment -1..1 to 1..0: heading along gVel uses properties.speed, against it
             // properties.decel.
             dot = (-dot + 1) * 0.5f;
-            float f = Mathf.Lerp(state.properties.speed, state.properties.decel, dot);
-            newForce = targetDir * f;
+            float accel = Mathf.Lerp(state.properties.speed, state.properties.decel, dot);
+            newForce = targetDir * accel;
         }
 
         // Time Counters
@@ -1464,7 +1464,7 @@ public class WRider : MonoBehaviour
         if (state.state == s_onRail)
         {
             // Control
-            newForce = vel.raw * -Mathf.Clamp01(Vector3.Dot(rFlat.dir, -targetDir)); ;
+            newForce = vel.raw * -Mathf.Clamp01(Vector3.Dot(rFlat.dir, -targetDir));
             newForce *= handling.physics.Control(handling.physics.grind);
         }
         else if (state.state == s_onWall)
@@ -1534,7 +1534,7 @@ public class WRider : MonoBehaviour
                 float directionality = 1 - Mathf.Clamp01(Vector3.Dot(gVel.dir, newForce));
 
                 // Slopes
-                float slopeFactor = (Mathf.Abs(tf.forward.y) / 0.5f);
+                float slopeFactor = Mathf.Abs(tf.forward.y) / 0.5f;
                 grav *= slopeFactor;
 
                 // Movement
@@ -1651,7 +1651,7 @@ public class WRider : MonoBehaviour
         Vector3 frwd = tf.forward;
         Vector3 upwd = tf.up;
         // Turning speed runs from 0.0225 at rest to 0.45 at speedCap.
-        float transitionSpeed = 0.45f * (0.05f + Mathf.Clamp01((rFlat.speed / state.properties.speedCap)) * 0.95f);
+        float transitionSpeed = 0.45f * (0.05f + Mathf.Clamp01(rFlat.speed / state.properties.speedCap) * 0.95f);
         if (state.state == s_onRail)
         {
             transitionSpeed += (1 - transitionSpeed) * state.jumpLandTimer;
@@ -1760,7 +1760,7 @@ public class WRider : MonoBehaviour
         bool grind = true
     )
     {
-        bool r = false;
+        bool found = false;
         Vector3 pos = handling.body.transform.position;
         Vector3 raydir = -tf.up;
         if (absolute)
@@ -1779,7 +1779,7 @@ public class WRider : MonoBehaviour
             raydir,
             out hit,
             dist,
-            (int)handling.misc.landableLayers,
+            handling.misc.landableLayers,
             QueryTriggerInteraction.Ignore
             ))
         {
@@ -1790,15 +1790,15 @@ public class WRider : MonoBehaviour
                 // face the ray by at least tolerance, e.g. 0.75 is roughly 41 degrees of slope.
                 if (hit.distance < state.ground.distance)
                 {
-                    r = true;
+                    found = true;
                     state.ground = hit;
                 }
                 else
                 {
-                    dist = Vector3.Dot(-raydir, hit.normal);
-                    if (dist >= tolerance)
+                    float facing = Vector3.Dot(-raydir, hit.normal);
+                    if (facing >= tolerance)
                     {
-                        r = true;
+                        found = true;
                         state.ground = hit;
                     }
                 }
@@ -1806,7 +1806,7 @@ public class WRider : MonoBehaviour
         }
 
         // Collider exceptions
-        if (r && hit.collider.isTrigger)
+        if (found && hit.collider.isTrigger)
         {
             //parent
             Rigidbody rb = state.ground.collider.attachedRigidbody;
@@ -1819,7 +1819,7 @@ public class WRider : MonoBehaviour
                 }
             }
         }
-        return r;
+        return found;
     }
 
     private void GroundLerp(float padding = 1f, float tolerance = 0.5f, float delta = 1f, bool rollDown = false)
@@ -1829,15 +1829,15 @@ public class WRider : MonoBehaviour
             Vector3 pos = Vector3.Lerp(tf.position, state.ground.point, delta);
             // Velocity into the surface is cancelled; rollDown adds gravity that shifts from
             // straight down on flat ground toward the slope direction on walls.
-            Vector3 nol = state.ground.normal * -Vector3.Dot(state.ground.normal, vel.raw);
+            Vector3 snapForce = state.ground.normal * -Vector3.Dot(state.ground.normal, vel.raw);
             if (rollDown)
             {
                 Vector3 norm = WGame.Flatten(state.ground.normal);
-                nol += Vector3.Lerp(Vector3.down, norm, Mathf.Clamp01(state.ground.normal.y)) * state.properties.gravity;
+                snapForce += Vector3.Lerp(Vector3.down, norm, Mathf.Clamp01(state.ground.normal.y)) * state.properties.gravity;
             }
-            ApplyForce(nol);
+            ApplyForce(snapForce);
             tf.position = pos;
-            if ((tf.parent != null))
+            if (tf.parent != null)
             {
                 if (!state.ground.collider.isTrigger)
                 {
@@ -1849,33 +1849,33 @@ public class WRider : MonoBehaviour
         {
             Deparent();
             state.ground.normal = Vector3.up;
-            int a = 0;
+            int modifier = 0;
             // Losing ground while damaged keeps the damage modifier so the fall stays a knockdown.
             if (state.state >= s_Damage)
             {
-                a = s_Damage;
+                modifier = s_Damage;
             }
-            ChangeState(s_inAir, a);
+            ChangeState(s_inAir, modifier);
         }
     }
 
     private bool GrindCheck(float padding = 0f)
     {
-        bool r = false;
+        bool found = false;
         SphereCollider grind = handling.misc.grind.trigger;
         // Here the timer is subtracted directly rather than scaled, so with grindTimer near 1 and
         // a small radius the cast radius can be zero or negative.
         float sphereRadius = grindRadius - grindTimer;
         sphereRadius += padding;
         Vector3 offsetOrigin = grind.transform.position + grind.transform.up * sphereRadius;
-        Vector3 vel = this.vel.dir;
-        Debug.DrawLine(offsetOrigin, offsetOrigin + vel * sphereRadius, Color.cyan);
+        Vector3 castDir = vel.dir;
+        Debug.DrawLine(offsetOrigin, offsetOrigin + castDir * sphereRadius, Color.cyan);
         Debug.DrawLine(offsetOrigin + -grind.transform.right * sphereRadius, offsetOrigin + grind.transform.right * sphereRadius, Color.cyan);
         RaycastHit hit;
         if (Physics.SphereCast(
             offsetOrigin,
             sphereRadius,
-            vel,
+            castDir,
             out hit,
             sphereRadius,
             LayerMask.NameToLayer("Everything"),
@@ -1885,10 +1885,10 @@ public class WRider : MonoBehaviour
             if (hit.collider.gameObject.tag == "Grindable")
             {
                 Grind(hit.collider);
-                r = true;
+                found = true;
             }
         }
-        return r;
+        return found;
     }
 
     // Normal contact
@@ -1923,8 +1923,8 @@ public class WRider : MonoBehaviour
 
 
         float minSpeed = handling.misc.wallride.minSpeed;
-        SphereCollider vchk = handling.misc.wallride.trigger;
-        Debug.DrawRay(vchk.transform.position, vel.dir * vchk.radius, Color.magenta);
+        SphereCollider wallTrigger = handling.misc.wallride.trigger;
+        Debug.DrawRay(wallTrigger.transform.position, vel.dir * wallTrigger.radius, Color.magenta);
 
         if (geomContact)
         {
@@ -1987,7 +1987,7 @@ public class WRider : MonoBehaviour
     private void DoVaultCheck(RaycastHit contact, float speed, float minSpeed = -1f)
     {
         RiderMiscWallride misc = handling.misc.wallride;
-        float crashCone = misc.vaultCone / 90;
+        float vaultLimit = misc.vaultCone / 90;
         if (minSpeed < 0)
         {
             minSpeed = misc.vaultMinSpeed;
@@ -1997,8 +1997,8 @@ public class WRider : MonoBehaviour
         Vector3 relativeNormal = tf.InverseTransformVector(contact.normal);
         float normalSide = relativeNormal.x;
 
-        // i: 1 crash, 2 try wallride, -1 already landed or vaulted, 0 nothing.
-        int i = 0;
+        // outcome: 1 crash, 2 try wallride, -1 already landed or vaulted, 0 nothing.
+        int outcome = 0;
         if (speed > minSpeed * 0.5f)
         {
             // Example: vaultHeight 2 and speed half of minSpeed gives a probe at 1 unit up.
@@ -2022,7 +2022,7 @@ public class WRider : MonoBehaviour
                         float impact = Mathf.Abs(relativeNormal.x) / Mathf.Clamp01(Vector3.Dot(vel.dir, relative.normalized) + 0.01f);
                         if (impact < crossCast)
                         {
-                            i = 1;
+                            outcome = 1;
                         }
                         else if (state.state != s_onGround)
                         {
@@ -2030,7 +2030,7 @@ public class WRider : MonoBehaviour
                             // walls.
                             if (Vector3.Dot(contact.normal, Vector3.up) > 0.9f || (Mathf.Abs(relativeNormal.x) < 0.25f && relativeNormal.y > 0.25f))
                             {
-                                i = -1;
+                                outcome = -1;
                                 state.ground = contact;
                                 Land(false);
                             }
@@ -2039,18 +2039,18 @@ public class WRider : MonoBehaviour
                 }
                 else
                 {
-                    i = 2;
+                    outcome = 2;
                 }
             }
-            else if (Mathf.Abs(relativeNormal.x) < misc.vaultCone / 90)
+            else if (Mathf.Abs(relativeNormal.x) < vaultLimit)
             {
-                i = -1;
+                outcome = -1;
                 Vault(contact);
             }
         }
 
         // Final tally
-        if (i == 1)
+        if (outcome == 1)
         {
             bool knock = false;
             // Near-vertical impacts cause knockdown rather than a plain crash.
@@ -2060,7 +2060,7 @@ public class WRider : MonoBehaviour
             }
             Crash(vel.raw, contact.normal, knock);
         }
-        else if (i == 2)
+        else if (outcome == 2)
         {
             WallrideCheck(contact);
         }
@@ -2223,11 +2223,11 @@ public class WRider : MonoBehaviour
     {
         if (state.state != s_onRail)
         {
-            GrindableWaypoint g = other.gameObject.GetComponent<GrindableWaypoint>();
+            GrindableWaypoint waypoint = other.gameObject.GetComponent<GrindableWaypoint>();
             // Only grindables with a waypoint can be ridden.
-            if (g != null)
+            if (waypoint != null)
             {
-                Grind(g);
+                Grind(waypoint);
             }
         }
     }
@@ -2241,29 +2241,29 @@ public class WRider : MonoBehaviour
         ActionCancel(false);
 
         // Choose a grind.
-        string p = string.Empty;
+        string prefix = string.Empty;
         if (turnLand)
         {
             TurnLand(false);
             if (state.fakie)
             {
-                p = WRiderTrickControl.p_alleyOop;
+                prefix = WRiderTrickControl.p_alleyOop;
             }
             else
             {
-                p = WRiderTrickControl.p_halfCab;
+                prefix = WRiderTrickControl.p_halfCab;
             }
         }
         else if (state.fakie)
         {
-            p = WRiderTrickControl.p_zerospin;
+            prefix = WRiderTrickControl.p_zerospin;
         }
         // Grind pose is chosen at random from the handling set.
         int selection = Random.Range(0, handling.tricks.grinds.Length);
         trickControl.Grind(
             handling.tricks.grinds[selection],
             selection,
-            p
+            prefix
         );
 
         sound.Grind(
@@ -2278,17 +2278,17 @@ public class WRider : MonoBehaviour
         ChangeState(s_onRail, 0);
 
         // Snap
-        Transform w = waypoint.transform;
-        Vector3 relativePos = w.InverseTransformVector(tf.position - w.position);
+        Transform rail = waypoint.transform;
+        Vector3 relativePos = rail.InverseTransformVector(tf.position - rail.position);
         relativePos.x = 0;
         relativePos.y = 0;
         // Clamped 0.01 inside both ends so the snap never starts on a boundary, where GrindUpdate
         // would switch segment at once.
         relativePos.z = Mathf.Clamp(relativePos.z, 0.01f, waypoint.length - 0.01f);
-        relativePos = w.position + w.TransformVector(relativePos);
+        relativePos = rail.position + rail.TransformVector(relativePos);
 
         // Forward is relative: But we use direction of travel to prevent backwards grinds
-        Vector3 frwd = w.forward;
+        Vector3 frwd = rail.forward;
         float upDot = Mathf.Abs(frwd.y);
         float frwdDot = Vector3.Dot(frwd, gVel.dir);
         float initial = Mathf.Sign(frwdDot);
@@ -2314,15 +2314,15 @@ public class WRider : MonoBehaviour
         // Set values
         tf.position = relativePos;
         state.jumpLandTimer = 1;
-        targetRot = Quaternion.LookRotation(frwd, w.up);
+        targetRot = Quaternion.LookRotation(frwd, rail.up);
 
         // Speedbump
         float boost = Mathf.Lerp(handling.misc.grind.boost, 0, gVel.speed / state.properties.speedCap);
 
         // Apply force and physics
         ApplyPhysics(handling.physics.grind);
-        float s = Mathf.Clamp(gVel.speed * handling.physics.Speed(handling.physics.grind), 0f, handling.physics.SpeedCap(handling.physics.grind));
-        ApplyForce(frwd * (s + boost), true);
+        float speed = Mathf.Clamp(gVel.speed * handling.physics.Speed(handling.physics.grind), 0f, handling.physics.SpeedCap(handling.physics.grind));
+        ApplyForce(frwd * (speed + boost), true);
 
         // Points
         DashIncrement(handling.misc.dash.grind.increment);
@@ -2338,14 +2338,14 @@ public class WRider : MonoBehaviour
 
         // Handling
         Transform local = way.transform;
-        float y = Vector3.Dot(local.forward, Vector3.up);
+        float slope = Vector3.Dot(local.forward, Vector3.up);
         // Only sideways velocity off the rail axis is cancelled; speed along the rail is kept and
         // gravity acts along it scaled by slope and the rail's gravity.
         Vector3 newForce = local.InverseTransformVector(vel.raw);
         newForce.z = 0;
         newForce = local.TransformVector(newForce);
 
-        float newGrav = y * (handling.physics.Gravity(handling.physics.grind) * 0.5f) * state.currentRail.gravity;
+        float newGrav = slope * (handling.physics.Gravity(handling.physics.grind) * 0.5f) * state.currentRail.gravity;
         ApplyForce(-(newForce + local.forward * newGrav));
 
         // Points
@@ -2563,15 +2563,15 @@ public class WRider : MonoBehaviour
 
     private void Turn()
     {
-        bool e = false;
+        bool evade = false;
         if (state.state == s_onGround && !state.fakie && !stairs)
         {
             if (SpecialCheck() && action == 0)
             {
-                e = true;
+                evade = true;
             }
         }
-        if (e)
+        if (evade)
         {
             Evade();
         }
@@ -2615,7 +2615,7 @@ public class WRider : MonoBehaviour
             }
             else
             {
-                anim.Spark((int)anim.stride);
+                anim.Spark(anim.stride);
             }
             sound.Play(
                 sound.s_dash,
@@ -2650,8 +2650,8 @@ public class WRider : MonoBehaviour
     {
         WRiderAirTrick trick = null;
         int i = 0; bool fail = false;
-        Vector3 force2 = Vector3.zero;
-        int sv = TrickCheck();
+        Vector3 lift = Vector3.zero;
+        int trickPhase = TrickCheck();
 
         // Button
         if (vinput.turn.isDown)
@@ -2659,9 +2659,9 @@ public class WRider : MonoBehaviour
             if (special)
             {
                 // SPECIAL TRICK
-                if (sv == 1 && SpecialCheck(0.9f))
+                if (trickPhase == 1 && SpecialCheck(0.9f))
                 {
-                    force2 += Vector3.up * handling.misc.air.trickForce.y;
+                    lift += Vector3.up * handling.misc.air.trickForce.y;
                     state.dash = 1;
                     trick = handling.tricks.special;
                     trickControl.length = 1f;
@@ -2676,12 +2676,12 @@ public class WRider : MonoBehaviour
             else
             {
                 // GRAB TRICK
-                if (sv == 3 && SpecialCheck())
+                if (trickPhase == 3 && SpecialCheck())
                 {
-                    force2 += Vector3.up * (handling.misc.air.trickForce.y * 0.5f);
+                    lift += Vector3.up * (handling.misc.air.trickForce.y * 0.5f);
                     DashIncrement(handling.misc.dash.air.increment);
                     ActionCancel("Trick/Trick");
-                    i = UnityEngine.Random.Range(0, handling.tricks.flips.Length);
+                    i = Random.Range(0, handling.tricks.flips.Length);
                     trick = handling.tricks.flips[i];
                     trickControl.length = 1f;
                     trickControl.grab = false;
@@ -2698,10 +2698,10 @@ public class WRider : MonoBehaviour
         }
         else
         {
-            if (Mathf.Abs(sv) == 1)
+            if (Mathf.Abs(trickPhase) == 1)
             {
                 // GRAB
-                i = UnityEngine.Random.Range(0, handling.tricks.grabs.Length);
+                i = Random.Range(0, handling.tricks.grabs.Length);
                 trick = handling.tricks.grabs[i];
                 DashIncrement(handling.misc.dash.air.increment * 0.5f);
                 Action("Trick/Trick");
@@ -2711,11 +2711,11 @@ public class WRider : MonoBehaviour
                 // Grabs start above 1.01 by the part of a full length they skip, e.g.
                 // grabTimeFactor 0.6 gives 1.41, which keeps TrickCheck at 3 while held.
                 state.trickTimer = 1.01f + (1 - trickControl.length);
-                force2 += Vector3.up * handling.misc.air.trickForce.y;
+                lift += Vector3.up * handling.misc.air.trickForce.y;
             }
             else
             {
-                fail = (sv == 2 | sv == 3);
+                fail = trickPhase == 2 | trickPhase == 3;
             }
         }
 
@@ -2727,27 +2727,26 @@ public class WRider : MonoBehaviour
         else if (trick != null)
         {
             state.inCombo = true;
-            string p = WGame.BoolFork(state.fakie, string.Empty, WRiderTrickControl.p_fakie);
-            trickControl.Trick(trick, i, p);
-            Vector3 force3 = force * handling.misc.air.trickForce.x * rRide + force2;
-            ApplyForce(force3);
+            string prefix = WGame.BoolFork(state.fakie, string.Empty, WRiderTrickControl.p_fakie);
+            trickControl.Trick(trick, i, prefix);
+            ApplyForce(force * handling.misc.air.trickForce.x * rRide + lift);
         }
     }
 
     private int TrickCheck()
     {
         int r = 0;
-        float a = state.trickTimer;
-        Vector2 b = handling.misc.air.bailThreshold;
+        float timer = state.trickTimer;
+        Vector2 bail = handling.misc.air.bailThreshold;
         // trickTimer at or above 1.01 means a grab is being held (3); between the bail thresholds
         // it reads 2 or 1 by how late the trick is; exactly -1 means no trick this airtime.
-        if (a >= 1.01f)
+        if (timer >= 1.01f)
         {
             r = 3;
         }
-        else if (a > b.y)
+        else if (timer > bail.y)
         {
-            if (a > b.x)
+            if (timer > bail.x)
             {
                 r = 2;
             }
@@ -2758,7 +2757,7 @@ public class WRider : MonoBehaviour
         }
         else
         {
-            if (a == -1)
+            if (timer == -1)
             {
                 r = -1;
                 trickControl.grab = false;
@@ -2785,7 +2784,7 @@ public class WRider : MonoBehaviour
         }
         Vector3 force = up * handling.misc.air.baseJump;
         // jumpInfluence times stick strength sets how far jump heading bends toward the stick.
-        force += Vector3.Lerp(rFlat.raw, (targetDir * rFlat.speed), handling.misc.air.jumpInfluence * rRide);
+        force += Vector3.Lerp(rFlat.raw, targetDir * rFlat.speed, handling.misc.air.jumpInfluence * rRide);
         if (vert)
         {
             // On steep vert the jump is kept along the ramp face so the rider lands back on it.
@@ -2919,22 +2918,22 @@ public class WRider : MonoBehaviour
         Hitbox(false, true, false);
 
         // Check for tricks
-        string p = string.Empty;
+        string prefix = string.Empty;
         if (turnLand)
         {
             TurnLand(false);
             if (state.fakie)
             {
-                p = WRiderTrickControl.p_alleyOop;
+                prefix = WRiderTrickControl.p_alleyOop;
             }
             else
             {
-                p = WRiderTrickControl.p_halfCab;
+                prefix = WRiderTrickControl.p_halfCab;
             }
         }
         else if (state.fakie)
         {
-            p = WRiderTrickControl.p_fakie;
+            prefix = WRiderTrickControl.p_fakie;
         }
 
         // Animate
@@ -2966,7 +2965,7 @@ public class WRider : MonoBehaviour
         // Points etc.
         if (state.state != s_onWall)
         {
-            system.Trick(system.universalTricks[system.utr_wallride], p, false);
+            system.Trick(system.universalTricks[system.utr_wallride], prefix, false);
             DashIncrement(handling.misc.dash.wallride.increment);
 
             // Timer and sound - state timer is capped at 1 + cappedDash for 1 grace second for wall tricks
@@ -3039,10 +3038,10 @@ public class WRider : MonoBehaviour
         tf.localScale = Vector3.one;
     }
 
-    private void Drift(bool d)
+    private void Drift(bool on)
     {
-        state.drift = d;
-        anim.model.SetBool("Bools/Drift", d);
+        state.drift = on;
+        anim.model.SetBool("Bools/Drift", on);
     }
 
     private void Action(string param, float time = 0f)
@@ -3062,19 +3061,19 @@ public class WRider : MonoBehaviour
     {
         if (baseState > -1)
         {
-            string[] m = new string[] { "Air", "Land", "Grind/Grind", "Wallride" };
-            int[] s = new int[] { s_inAir, s_onGround, s_onRail, s_onWall };
-            for (int i = 0; i < s.Length; i++)
+            string[] triggers = new string[] { "Air", "Land", "Grind/Grind", "Wallride" };
+            int[] states = new int[] { s_inAir, s_onGround, s_onRail, s_onWall };
+            for (int i = 0; i < states.Length; i++)
             {
-                if (m[i] != string.Empty)
+                if (triggers[i] != string.Empty)
                 {
-                    if (baseState == s[i])
+                    if (baseState == states[i])
                     {
-                        anim.model.SetTrigger("Triggers/" + m[i]);
+                        anim.model.SetTrigger("Triggers/" + triggers[i]);
                     }
                     else
                     {
-                        anim.model.ResetTrigger("Triggers/" + m[i]);
+                        anim.model.ResetTrigger("Triggers/" + triggers[i]);
                     }
                 }
             }
@@ -3089,12 +3088,12 @@ public class WRider : MonoBehaviour
         state.state = baseState + modifier;
     }
 
-    private void Stairs(bool s)
+    private void Stairs(bool onStairs)
     {
-        if (s != stairs)
+        if (onStairs != stairs)
         {
             sound.Stop(sound.sources.body2);
-            if (s)
+            if (onStairs)
             {
                 sound.UpdateSource(
                         sound.sources.footL,
@@ -3110,8 +3109,8 @@ public class WRider : MonoBehaviour
                 );
             }
         }
-        stairs = s;
-        anim.model.SetBool("Bools/Stairs", s);
+        stairs = onStairs;
+        anim.model.SetBool("Bools/Stairs", onStairs);
     }
 
     private void ActionCancel(string param)
