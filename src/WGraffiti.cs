@@ -278,11 +278,11 @@ public class GraffitiInput {
     public void Init (WGame game) {
         x_toggle = game.input.axes[0];
         x_tag = game.input.axes[1];
-        WAxis[] axis_t = {x_toggle};
-        WAxis[] axis_p = {x_tag};
+        WAxis[] toggleAxes = {x_toggle};
+        WAxis[] tagAxes = {x_tag};
         //inputs are defined
-        toggle = new WMultiInput(null, axis_t, null, null, null);
-        tag = new WMultiInput(null, axis_p, null, null, null);
+        toggle = new WMultiInput(null, toggleAxes, null, null, null);
+        tag = new WMultiInput(null, tagAxes, null, null, null);
     }
 }
 #region rhythm bar
@@ -384,8 +384,7 @@ public class GraffitiRhythmBar {
     }
 	
     void Reparent () {
-        GraffitiRhythmSegment segment = segments[current];
-        cursor.SetParent(segment.start.parent);
+        cursor.SetParent(segments[current].start.parent);
     }
     
     public void GetSpot (WGraffitiSpot spot) {
@@ -467,10 +466,10 @@ public class GraffitiRhythmPress {
             e = s + 0.1f;
         }
         if (repress) {
-            visual = GameObject.Instantiate(templates[1]) as RectTransform;
+            visual = GameObject.Instantiate(templates[1]);
         }
         else {
-            visual = GameObject.Instantiate(templates[0]) as RectTransform;
+            visual = GameObject.Instantiate(templates[0]);
         }
         visual.gameObject.SetActive(true);
         visual.SetParent(segment.start);

@@ -46,17 +46,17 @@ public class WNetriumAdventure : MonoBehaviour {
         ListSpots();
         ListMissions(missions, true);
 
-        List<WNetriumMission> l = new List<WNetriumMission>();
+        List<WNetriumMission> startMissions = new List<WNetriumMission>();
 
         foreach (WNetriumMission m in missions) {
             m.adventure = this;
             m.Init();
-            if (m.launchAtStart) l.Add(m);
+            if (m.launchAtStart) startMissions.Add(m);
         }
 
         // Only the first launch-at-start mission, in name order, decides where the rider starts.
         // The teleport waits a frame, for PlayerInit to bind the rider (WRider.Init) and place it.
-        if (l.Count > 0) StartCoroutine(TeleportAtStart(l[0].transform.position));
+        if (startMissions.Count > 0) StartCoroutine(TeleportAtStart(startMissions[0].transform.position));
     }
 
     IEnumerator TeleportAtStart(Vector3 to) {
@@ -121,8 +121,8 @@ public class WNetriumAdventure : MonoBehaviour {
         spots = new List<WGraffitiSpot>(FindObjectsOfType<WGraffitiSpot>());
 
         //get rid of linked spots
-        List<WGraffitiSpot> rs = new List<WGraffitiSpot>(spots);
-        foreach (WGraffitiSpot s in rs) {
+        List<WGraffitiSpot> spotsCopy = new List<WGraffitiSpot>(spots);
+        foreach (WGraffitiSpot s in spotsCopy) {
             foreach (WGraffitiSpot ls in s.linkedTo) {
                 if (spots.Contains(ls)) spots.Remove(ls);
             }
@@ -179,14 +179,14 @@ public class WNetriumAdventure : MonoBehaviour {
         Text t = Instantiate(missionInterface.listItemPrefabScore, missionInterface.missionListParent.transform);
 
         // Rows are 25 units apart, the same as listItemPrefabHeight, so row 4 sits at y = -100.
-        o.transform.localPosition = Vector3.down * 25f * (float)i;
+        o.transform.localPosition = Vector3.down * 25f * i;
 
         //set title and onclick event
         o.GetComponent<Text>().text = m.title;
         o.GetComponent<Button>().onClick.AddListener(() => SelectMission(m));
 
         //set score stuff
-        t.transform.localPosition = Vector3.down * 25f * (float)i;
+        t.transform.localPosition = Vector3.down * 25f * i;
         t.text = m.clearPoints.ToString();
         // Missions worth no points show an empty score instead of "0".
         if (m.clearPoints <= 0) t.text = string.Empty;
@@ -209,16 +209,16 @@ public class WNetriumAdventure : MonoBehaviour {
             t.color = new Color(t.color.r, t.color.g, t.color.b, 0.75f);
         }
 
-        EventTrigger.Entry e = new EventTrigger.Entry();
-        e.eventID = EventTriggerType.Select;
-        e.callback.AddListener((a) => missionInterface.OnSelectInList(this, m));
+        EventTrigger.Entry selectEntry = new EventTrigger.Entry();
+        selectEntry.eventID = EventTriggerType.Select;
+        selectEntry.callback.AddListener((a) => missionInterface.OnSelectInList(this, m));
 
-        EventTrigger.Entry be = new EventTrigger.Entry();
-        be.eventID = EventTriggerType.Cancel;
-        be.callback.AddListener((a) => system.Call("missions_back"));
+        EventTrigger.Entry cancelEntry = new EventTrigger.Entry();
+        cancelEntry.eventID = EventTriggerType.Cancel;
+        cancelEntry.callback.AddListener((a) => system.Call("missions_back"));
 
-        o.GetComponent<EventTrigger>().triggers.Add(e);
-        o.GetComponent<EventTrigger>().triggers.Add(be);
+        o.GetComponent<EventTrigger>().triggers.Add(selectEntry);
+        o.GetComponent<EventTrigger>().triggers.Add(cancelEntry);
 
         missionInterface.listItems.Add(o);
         missionInterface.listItemScores.Add(t.gameObject);
@@ -369,18 +369,18 @@ public class WNetriumAdventure : MonoBehaviour {
         
         // The rider switching cases index riderData.riders directly: 0, 1 and 2. IndexOf then maps
         // that rider into the unlocked list, so the rider must be unlocked.
-        List<WNetriumRiderDataRider> r = riderInterface.riderData.riders;
-        List<WNetriumRiderDataRider> a = riderInterface.availableRiders;
+        List<WNetriumRiderDataRider> riders = riderInterface.riderData.riders;
+        List<WNetriumRiderDataRider> available = riderInterface.availableRiders;
 
         switch (call) {
             case "r_nat":
-                riderInterface.ChangeRider(a.IndexOf(r[0]));
+                riderInterface.ChangeRider(available.IndexOf(riders[0]));
                 break;
             case "r_zinnie":
-                riderInterface.ChangeRider(a.IndexOf(r[1]));
+                riderInterface.ChangeRider(available.IndexOf(riders[1]));
                 break;
             case "r_jae":
-                riderInterface.ChangeRider(a.IndexOf(r[2]));
+                riderInterface.ChangeRider(available.IndexOf(riders[2]));
                 break;
             case "r_next":
                 riderInterface.ChangeRider(false);
@@ -613,18 +613,18 @@ public class WNetriumAdventureMissions {
         // 54 px drag on a 1080 px screen gives 0.05 × 4 × 25 = 5 per frame before the per-frame
         // multiply.
         if (Input.touches.Length > 0) {
-            Vector2 o;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(listRect, Input.touches[0].position, Camera.main, out o);
-            if (r.Contains(o)) scrollVel = Input.touches[0].deltaPosition.y / Screen.currentResolution.height * scrollSpeed * listItemPrefabHeight;
+            Vector2 touchPos;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(listRect, Input.touches[0].position, Camera.main, out touchPos);
+            if (r.Contains(touchPos)) scrollVel = Input.touches[0].deltaPosition.y / Screen.currentResolution.height * scrollSpeed * listItemPrefabHeight;
         } else {
 
-            Vector2 v;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(listRect, Input.mousePosition, Camera.main, out v);
-            if (r.Contains(v)) {
+            Vector2 mousePos;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(listRect, Input.mousePosition, Camera.main, out mousePos);
+            if (r.Contains(mousePos)) {
                 // Hovering the mouse scrolls by its offset from the list's centre as a fraction of
                 // the screen height. Offsets under 5% are a dead zone, so the list stays still
                 // near the middle.
-                float vel = (-v.y - r.height * 0.5f) / Screen.currentResolution.height;
+                float vel = (-mousePos.y - r.height * 0.5f) / Screen.currentResolution.height;
                 if (Mathf.Abs(vel) >= 0.05f) {
                     scrollVel = vel * scrollSpeed;
                 }
@@ -643,7 +643,7 @@ public class WNetriumAdventureMissions {
         scrollVel *= 0.9f;
         // The upper limit is the total list height plus the rect's yMin, which is negative for a
         // centred pivot. For example, with 10 items and yMin -100, this gives 250 - 100 = 150.
-        scroll = Mathf.Clamp(scroll, 0f, (float)count * listItemPrefabHeight + listRect.rect.yMin);
+        scroll = Mathf.Clamp(scroll, 0f, count * listItemPrefabHeight + listRect.rect.yMin);
 
         missionListParent.transform.localPosition = new Vector3(0f, scroll);
     }
@@ -657,7 +657,7 @@ public class WNetriumAdventureMissions {
     public void Scroll(int sel, int count = 1) {
         // Maps the selected index linearly across the scroll range. With count 10, sel 5 and a
         // range of 150, scroll becomes 75. A count of 0 divides by zero.
-        scroll = Mathf.Lerp(0f, listItemPrefabHeight * (float)count + listRect.rect.yMin, (float)sel / (float)count);
+        scroll = Mathf.Lerp(0f, listItemPrefabHeight * count + listRect.rect.yMin, (float)sel / count);
     }
 
     public int GetTotalClearPoints(List<WNetriumMission> missions, List<WGraffitiSpot> spots) {

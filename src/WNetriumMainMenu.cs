@@ -47,9 +47,9 @@ public class WNetriumMainMenuAnim
         riderDetails.graffiti.fillAmount = rider.graffiti;
     }
 
-    public void ChangeLevel(int r)
+    public void ChangeLevel(int level)
     {
-        animator.SetInteger("Level", r);
+        animator.SetInteger("Level", level);
     }
 
     public void Animate(string trig)
@@ -59,13 +59,13 @@ public class WNetriumMainMenuAnim
 
     public IEnumerator WeightLerp(int layer, float weight, float t)
     {
-        float bWeight = animator.GetLayerWeight(layer);
+        float startWeight = animator.GetLayerWeight(layer);
 
         // The loop steps by the fixed timestep and sets the exact target weight at the end. If t
-        // is 0, i/t is not a number until the final set.
-        for (float i = 0; i <= t; i += Time.fixedDeltaTime)
+        // is 0, elapsed/t is not a number until the final set.
+        for (float elapsed = 0; elapsed <= t; elapsed += Time.fixedDeltaTime)
         {
-            animator.SetLayerWeight(layer, Mathf.Lerp(bWeight, weight, i / t));
+            animator.SetLayerWeight(layer, Mathf.Lerp(startWeight, weight, elapsed / t));
             yield return new WaitForFixedUpdate();
         }
 

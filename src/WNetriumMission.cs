@@ -429,7 +429,7 @@ public class WNetriumMission : MonoBehaviour
         bool prevStatus = locked;
 
         // Lock if not enough points.
-        bool lockStatus = (points < price);
+        bool lockStatus = points < price;
 
         // Check for requirements.
         foreach (WNetriumMission mission in require)
@@ -463,10 +463,10 @@ public class WNetriumMission : MonoBehaviour
 
     int ByDistance(Transform s1, Transform s2)
     {
-        Vector3 other = adventure.system.rider.transform.position;
+        Vector3 riderPos = adventure.system.rider.transform.position;
 
-        float d1 = (other - s1.position).sqrMagnitude;
-        float d2 = (other - s2.position).sqrMagnitude;
+        float d1 = (riderPos - s1.position).sqrMagnitude;
+        float d2 = (riderPos - s2.position).sqrMagnitude;
 
         return d1.CompareTo(d2);
     }

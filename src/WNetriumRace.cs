@@ -63,9 +63,9 @@ public class WNetriumRace : MonoBehaviour
     /// </summary>
     public void ShuffleTriggers()
     {
-        foreach(WObjectiveTrigger i in race.triggers)
+        foreach(WObjectiveTrigger trigger in race.triggers)
         {
-            i.Enable(false);
+            trigger.Enable(false);
         }
 
         WObjectiveTrigger t = race.triggers[Random.Range(0, race.triggers.Count)];

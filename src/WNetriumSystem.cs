@@ -84,7 +84,7 @@ public class WNetriumSystem : MonoBehaviour
 
         bool audioOK = sound.physics != null;
         bool graffitiOK = graffiti != null;
-        bool input = this.input != null;
+        bool inputOK = input != null;
 
         if(!audioOK)
         {
@@ -96,12 +96,12 @@ public class WNetriumSystem : MonoBehaviour
             Debug.LogError("Graffiti controller missing.");
         }
 
-        if(!input)
+        if(!inputOK)
         {
             Debug.LogError("No input controller.");
         }
 
-        allOK = input && audioOK && graffitiOK;
+        allOK = inputOK && audioOK && graffitiOK;
 
         if(allOK)
         {
@@ -212,15 +212,15 @@ public class WNetriumSystem : MonoBehaviour
         {
             RenderSettings.fogColor = colour;
 
-            Renderer[] riderRenderers = FindObjectsOfType<Renderer>();
-            List<Material> riderMaterials = new List<Material>();
+            Renderer[] renderers = FindObjectsOfType<Renderer>();
+            List<Material> materials = new List<Material>();
 
-            foreach(Renderer rend in riderRenderers)
+            foreach(Renderer rend in renderers)
             {
-                riderMaterials.AddRange(rend.materials);
+                materials.AddRange(rend.materials);
             }
 
-            foreach(Material mat in riderMaterials)
+            foreach(Material mat in materials)
             {
                 mat.SetColor("_RampAlbedo", outlineColour);
             }
@@ -313,9 +313,7 @@ public class WNetriumSystem : MonoBehaviour
     {
         if(t < universalTricks.Length)
         {
-            WRiderTrick utr = universalTricks[t];
-
-            Trick(utr, prefix);
+            Trick(universalTricks[t], prefix);
         }
     }
 
@@ -358,7 +356,7 @@ public class WNetriumSystem : MonoBehaviour
             AddScore(points);
             // combo (0, 8, 8000) lerps 0 to 8 seconds by points/8000, clamped; for example 4000
             // points gives 4 seconds.
-            AddTime(Mathf.Lerp(scoring.timeBonuses.combo.x, scoring.timeBonuses.combo.y, (float)points / scoring.timeBonuses.combo.z));
+            AddTime(Mathf.Lerp(scoring.timeBonuses.combo.x, scoring.timeBonuses.combo.y, points / scoring.timeBonuses.combo.z));
         }
     }
 
