@@ -186,7 +186,7 @@ public class RiderAnimController
             {
                 for (; yOffset < 0; yOffset++) { }
             }
-            wheelMat.mainTextureOffset = (Vector2.up * Mathf.Repeat(yOffset, 1));
+            wheelMat.mainTextureOffset = Vector2.up * Mathf.Repeat(yOffset, 1);
             // Blur ramps from 0 at wheelBlurThreshold.x to 1 at .y; equal x and y divide by zero,
             // and the result is clamped.
             float wheelAlpha = (wheelspin - wheelBlurThreshold.x) / (wheelBlurThreshold.y - wheelBlurThreshold.x);
@@ -202,26 +202,26 @@ public class RiderAnimController
     {
         if (!debugLayers)
         {
-            float layerRef = model.GetLayerWeight(layer);
-            layerRef = Mathf.Lerp(layerRef, target, speed);
-            model.SetLayerWeight(layer, layerRef);
+            float weight = model.GetLayerWeight(layer);
+            weight = Mathf.Lerp(weight, target, speed);
+            model.SetLayerWeight(layer, weight);
         }
     }
 
     public void EaseOutLerp(string param, float target, float speed = 0.4f)
     {
-        float layerRef = model.GetFloat(param);
-        layerRef = Mathf.Lerp(layerRef, target, speed);
-        model.SetFloat(param, layerRef);
+        float value = model.GetFloat(param);
+        value = Mathf.Lerp(value, target, speed);
+        model.SetFloat(param, value);
     }
 
     public void EaseOutLerpOverSeconds(string param, float target, float seconds)
     {
-        float layerRef = model.GetFloat(param);
+        float value = model.GetFloat(param);
         // The fraction per step is fixedDeltaTime / seconds, e.g. 0.02 / 0.5 moves 4% of the
         // remaining distance each fixed step.
-        layerRef = Mathf.Lerp(layerRef, target, Time.fixedDeltaTime / seconds);
-        model.SetFloat(param, layerRef);
+        value = Mathf.Lerp(value, target, Time.fixedDeltaTime / seconds);
+        model.SetFloat(param, value);
     }
 
     public void Dashable(float speed, int side)

@@ -90,7 +90,7 @@ public class RiderTrail
             // off until re-enabled.
             if (worldCam == null)
             {
-                Debug.Log(((Object)trail).name + " has no reference cam, fix and re-enable.");
+                Debug.Log(trail.name + " has no reference cam, fix and re-enable.");
                 trail.gameObject.SetActive(false);
             }
             else

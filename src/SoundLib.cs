@@ -9,28 +9,28 @@ public class WSoundLibrary : MonoBehaviour
     /// An out-of-range bank gives a new empty effect; an out-of-range index in a valid bank falls
     /// back to the first sound, which fails if the bank is empty.
     /// </summary>
-    public WSoundEffect Get(int x, int y)
+    public WSoundEffect Get(int bank, int index)
     {
         WSoundEffect se = new WSoundEffect();
-        if (x < sfx.Length)
+        if (bank < sfx.Length)
         {
-            if (y < sfx[x].sounds.Length)
-                se = sfx[x].sounds[y];
+            if (index < sfx[bank].sounds.Length)
+                se = sfx[bank].sounds[index];
             else
-                se = sfx[x].sounds[0];
+                se = sfx[bank].sounds[0];
         }
         return se;
     }
 
-    public WLoopable GetLoop(int x, int y)
+    public WLoopable GetLoop(int bank, int index)
     {
         WLoopable lp = new WLoopable();
-        if (x < loops.Length)
+        if (bank < loops.Length)
         {
-            if (y < loops[x].loops.Length)
-                lp = loops[x].loops[y];
+            if (index < loops[bank].loops.Length)
+                lp = loops[bank].loops[index];
             else
-                lp = loops[x].loops[0];
+                lp = loops[bank].loops[0];
         }
         return lp;
     }

@@ -4,29 +4,30 @@
 /// Holds variables that determine its progress.
 /// </summary>
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Marks a spot that you can press the tag button at to start a graffiti minigame.
 /// </summary>
-public class WGraffitiSpot : UnityEngine.MonoBehaviour {
-    public UnityEngine.SpriteRenderer[] sprites;
-    public UnityEngine.Transform[] markers;
+public class WGraffitiSpot : MonoBehaviour {
+    public SpriteRenderer[] sprites;
+    public Transform[] markers;
     public bool markManually = false;
-    public UnityEngine.Texture2D alphaMask;
+    public Texture2D alphaMask;
     public GraffitiSpotBar pattern;
-    public UnityEngine.Transform lockPoint;
+    public Transform lockPoint;
     public bool overrideSprites;
-    public UnityEngine.Sprite[] stages;
+    public Sprite[] stages;
     public List<WGraffitiSpot> linkedTo;
     public WRider taggedBy;
     public bool done;
-    private UnityEngine.Color alphaColour;
-    public UnityEngine.Color colour = UnityEngine.Color.white;
+    private Color alphaColour;
+    public Color colour = Color.white;
     
     void Awake () {
         // Two sprites are needed to crossfade between adjacent stages.
         if (sprites.Length < 2) {
-            UnityEngine.Debug.Log(name + " needs two sprite components for fading. Disabling.");
+            Debug.Log(name + " needs two sprite components for fading. Disabling.");
             gameObject.SetActive(false);
         }
         else {
@@ -53,8 +54,8 @@ public class WGraffitiSpot : UnityEngine.MonoBehaviour {
     }
     
     public void ChildTo () {
-        UnityEngine.Collider[] cols = gameObject.GetComponents<UnityEngine.Collider>();
-        foreach (UnityEngine.Collider col in cols) {
+        Collider[] cols = gameObject.GetComponents<Collider>();
+        foreach (Collider col in cols) {
             col.enabled = false;
         }
         Marker(false);
@@ -62,16 +63,16 @@ public class WGraffitiSpot : UnityEngine.MonoBehaviour {
     }
     
     void RotInit () {
-        UnityEngine.Transform tf = markers[2];
+        Transform tf = markers[2];
         // mag is 0 when markers[2] faces horizontally and 1 when it faces straight up or down. At
         // 1, markers[1] turns 45 degrees and lockPoint faces fully along tf.up.
-        float mag = UnityEngine.Mathf.Abs(tf.forward.y);
+        float mag = Mathf.Abs(tf.forward.y);
         markers[1].RotateAround(tf.position, markers[1].forward, mag*45);
-        lockPoint.forward = UnityEngine.Vector3.Lerp(lockPoint.forward, tf.up, mag);
-        UnityEngine.Vector2 v = transform.localScale;
-        float sizemult = markers[2].gameObject.GetComponent<UnityEngine.ParticleSystem>().main.startSizeMultiplier * v.magnitude;
-        UnityEngine.ParticleSystem.MainModule ma = markers[2].gameObject.GetComponent<UnityEngine.ParticleSystem>().main;
-        ma.startSizeMultiplier = sizemult;
+        lockPoint.forward = Vector3.Lerp(lockPoint.forward, tf.up, mag);
+        Vector2 scale = transform.localScale;
+        float sizemult = markers[2].gameObject.GetComponent<ParticleSystem>().main.startSizeMultiplier * scale.magnitude;
+        ParticleSystem.MainModule main = markers[2].gameObject.GetComponent<ParticleSystem>().main;
+        main.startSizeMultiplier = sizemult;
     }
     
     public void DecalUpdate () {
@@ -84,7 +85,7 @@ public class WGraffitiSpot : UnityEngine.MonoBehaviour {
         sprites[0].sprite = stages[decal];
         if (decal < divisions) {
             sprites[1].sprite = stages[decal+1];
-            decalLerp = UnityEngine.Mathf.Repeat(current, 1);
+            decalLerp = Mathf.Repeat(current, 1);
         }
         alphaColour = colour;
         alphaColour.a *= decalLerp;
@@ -123,10 +124,10 @@ public class WGraffitiSpot : UnityEngine.MonoBehaviour {
 [System.Serializable]
 public class GraffitiSpotBar {
     public enum GraffitiState {blank=0, tag, throwup, piece, unfinished}
-    [UnityEngine.Range(0,3)]
+    [Range(0,3)]
     public float value;
     public bool random;
-    [UnityEngine.Range(1,8)]
+    [Range(1,8)]
     public int randomDensity = 3;
     public GraffitiSpotSegment[] segments;
     public GraffitiState state;
@@ -146,9 +147,9 @@ public class GraffitiSpotBar {
                 // open when stage passes 1 is dropped.
                 while (stage < 1) {
                     //sprays & holds
-                    if (UnityEngine.Random.Range(4+stage*4, 8) > (8-randomDensity) - 1) {
+                    if (Random.Range(4+stage*4, 8) > (8-randomDensity) - 1) {
                         if (stage >= 1 | open) {
-                            end = UnityEngine.Mathf.Clamp(stage, 0, 0.99f);
+                            end = Mathf.Clamp(stage, 0, 0.99f);
                             segment.pattern.presses.Add(new GraffitiRhythmPress(start, end, repress));
                             open = false;
                         }
@@ -157,7 +158,7 @@ public class GraffitiSpotBar {
                             open = true;
                         }
                     }
-                    stage += UnityEngine.Random.Range(WGame.BoolFork(open, 0.15f,0.3f), WGame.BoolFork(open, 0.3f, 0.75f))/segment.time;
+                    stage += Random.Range(WGame.BoolFork(open, 0.15f,0.3f), WGame.BoolFork(open, 0.3f, 0.75f))/segment.time;
                 }
             }
         }

@@ -49,9 +49,9 @@ public class WKeisatsuCar : MonoBehaviour
         car.Stand();
     }
 
-    void Spot(Transform r)
+    void Spot(Transform rider)
     {
-        target = r;
+        target = rider;
     }
     void OnTriggerEnter(Collider other)
     {

@@ -142,13 +142,13 @@ public class WMook : MonoBehaviour
             }
         }
     }
-    void Spot(WRider t)
+    void Spot(WRider rider)
     {
         // Spotted() fires only for a new target; the yell repeats on every trigger entry.
-        if (target != t)
+        if (target != rider)
         {
-            target = t;
-            t.Spotted();
+            target = rider;
+            rider.Spotted();
         }
         S_Yell();
     }

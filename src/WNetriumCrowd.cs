@@ -15,14 +15,14 @@ public class WNetriumCrowd : MonoBehaviour
 
         // Every model is spawned copies times, so the total is copies times the number of models.
         for (int i = copies; i > 0; i--) {
-            foreach (WPedestrian m in models) {
+            foreach (WPedestrian model in models) {
                 Vector3 rel  = new Vector3(Random.Range(-extents.x, extents.x), Random.Range(-extents.y, extents.y), 0.0f);
                 Vector3 pos  = p + (transform.rotation * rel);
                 // The integer overload of Random.Range excludes its maximum, so the angle is a
                 // whole degree from 0 to 358.
-                Quaternion r = Quaternion.Euler(new Vector3(0, Random.Range(0, 359), 0));
+                Quaternion rot = Quaternion.Euler(new Vector3(0, Random.Range(0, 359), 0));
 
-                WPedestrian clone = (WPedestrian)Instantiate(m, pos, r);
+                WPedestrian clone = Instantiate(model, pos, rot);
                 clone.transform.SetParent(transform);
             }
         }

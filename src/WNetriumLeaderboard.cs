@@ -72,7 +72,7 @@ public class WNetriumLeaderboard : MonoBehaviour
         // A score is only submitted on the first pass, and only when the board is empty or the
         // score beats the last shown entry. The recursive call then refreshes the board with
         // addScore true.
-        if (!addScore && (scoreList.Length == 0 || score > scoreList[Mathf.Clamp((scoreList.Length - 1), 0, scores.Length - 1)].score))
+        if (!addScore && (scoreList.Length == 0 || score > scoreList[Mathf.Clamp(scoreList.Length - 1, 0, scores.Length - 1)].score))
         {
             StartCoroutine(GetScores(true));
         }

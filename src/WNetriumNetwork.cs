@@ -37,8 +37,7 @@ public class WNetriumNetwork : NetworkBehaviour
 
             if (startPoint)
             {
-                WNetriumSystem system = WGame.game.systemPrefab;
-                WNetriumSystem systemInstance = Instantiate(system, startPoint.transform.position, startPoint.transform.rotation);
+                WNetriumSystem systemInstance = Instantiate(WGame.game.systemPrefab, startPoint.transform.position, startPoint.transform.rotation);
                 systemInstance.state.playerNum = playerNum;
                 // A time of -1 makes PlayerInit skip the countdown and start at once.
                 systemInstance.time = -1f;

@@ -45,11 +45,11 @@ public class WNetriumRaceResults : MonoBehaviour
     public IEnumerator UpdateScoreDisplay()
     {
         // Counts up over 10 seconds of unscaled time, so it still runs when timeScale is 0.
-        for (float i = 0f; i < 10f; i += Time.unscaledDeltaTime)
+        for (float elapsed = 0f; elapsed < 10f; elapsed += Time.unscaledDeltaTime)
         {
             // Casting to int drops the fraction during the count, so the display shows .00 until
             // the last line sets the exact time.
-            timeDisplay = (int)Mathf.Lerp(0f, time, i / 10f);
+            timeDisplay = (int)Mathf.Lerp(0f, time, elapsed / 10f);
 
             visual.score.text = timeDisplay.ToString("F2");
 
@@ -60,9 +60,9 @@ public class WNetriumRaceResults : MonoBehaviour
         visual.score.text = timeDisplay.ToString("F2");
     }
 
-    public void Sound(int s)
+    public void Sound(int index)
     {
-        WAudio.PlaySound(sounds[s], audioSource);
+        WAudio.PlaySound(sounds[index], audioSource);
     }
 
     public void OpenMenu()

@@ -42,10 +42,10 @@ public class WNetriumResults : MonoBehaviour
             return;
         }
 
-        visual.tags.text = WNetriumResultsStatic.field1.ToString("F0");
-        visual.throwups.text = WNetriumResultsStatic.field2.ToString("F0");
-        visual.pieces.text = WNetriumResultsStatic.field3.ToString("F0");
-        visual.unfinished.text = WNetriumResultsStatic.field4.ToString("F0");
+        visual.tags.text = WNetriumResultsStatic.tags.ToString("F0");
+        visual.throwups.text = WNetriumResultsStatic.throwups.ToString("F0");
+        visual.pieces.text = WNetriumResultsStatic.pieces.ToString("F0");
+        visual.unfinished.text = WNetriumResultsStatic.unfinished.ToString("F0");
         // Health is a 0–1 fraction here; 0.75 shows as "75%".
         visual.healthBonus.text = (WNetriumResultsStatic.health * 100f).ToString("F0") + "%";
     }
@@ -74,7 +74,7 @@ public class WNetriumResults : MonoBehaviour
             }
             else
             {
-                scoreDisplay = (int)Mathf.Lerp(0f, (float)score, i/10f);
+                scoreDisplay = (int)Mathf.Lerp(0f, score, i/10f);
                 display = scoreDisplay.ToString();
             }
 
@@ -118,11 +118,11 @@ public class WNetriumResults : MonoBehaviour
         sys.Call(call);
     }
 
-    public void Scoreboard(float field, bool toMinutes=false)
+    public void Scoreboard(float value, bool toMinutes=false)
     {
         WScoreboard scoreboardInstance = Instantiate(WScoreboard.scoreboard);
         scoreboardInstance.system = sys;
-        scoreboardInstance.AddScore(field);
+        scoreboardInstance.AddScore(value);
         scoreboardInstance.DisplayScores(toMinutes);
     }
 }
@@ -137,7 +137,7 @@ public class WNetriumResultsStatic
     public static WGame game;
     public static WNetriumSystem sys;
 
-    public static float field1, field2, field3, field4;
+    public static float tags, throwups, pieces, unfinished;
 
     public static float health;
 

@@ -7,7 +7,7 @@ public class WPathedVehicle : WVehicle
     public bool teleport;
 
     private Animator anim;
-    private AnimatorStateInfo s;
+    private AnimatorStateInfo animState;
 
     /// <summary>
     /// Motion comes from the animation, so the vehicle drives and animates each physics step before
@@ -44,10 +44,10 @@ public class WPathedVehicle : WVehicle
         tf = transform;
         oneFrameAgo = new WTransform(tf);
         // Scootching the animation to start at the desired point.
-        s = anim.GetCurrentAnimatorStateInfo(0);
+        animState = anim.GetCurrentAnimatorStateInfo(0);
         // Replays the current layer 0 state from the normalised time startAt, so 0.5 starts
         // halfway through the clip.
-        anim.Play(s.shortNameHash, 0, startAt);
+        anim.Play(animState.shortNameHash, 0, startAt);
         aSpeed = Animator.StringToHash("Speed");
     }
 }

@@ -95,13 +95,13 @@ public class WPedestrian : MonoBehaviour
     private bool back;
 
     private WVelocity diff;
-    private float diffY;
+    private float slopeFactor;
     /// <summary>
     /// -1 means no retrace countdown is running.
     /// </summary>
     private float retraceTimer = -1.0f;
 
-    private Bounds pBounds;
+    private Bounds goal;
     private Transform tf;
     private Transform nextPoint;
     private WTransform retrace;
@@ -110,7 +110,7 @@ public class WPedestrian : MonoBehaviour
     {
         tf = transform;
         retrace = new WTransform(tf);
-        pBounds = new Bounds(tf.position, Vector3.one);
+        goal = new Bounds(tf.position, Vector3.one);
         diff = new WVelocity(Vector3.forward);
 
         if (properties.tank)
@@ -153,15 +153,15 @@ public class WPedestrian : MonoBehaviour
     void Walk()
     {
         tSpeed = properties.walkSpeed; // Set target speed to normal.
-        // Speed drops on steep legs: a direction with y of 0.5 gives diffY 0.6.
-        float dist = speed * diffY;
+        // Speed drops on steep legs: a direction with y of 0.5 gives slopeFactor 0.6.
+        float dist = speed * slopeFactor;
         tf.forward = Vector3.Lerp(tf.forward, diff.dir, 0.1f);
         // The step is divided by 60, which assumes about 60 physics steps a second.
-        tf.position = Vector3.MoveTowards(tf.position, pBounds.center, dist/60);
+        tf.position = Vector3.MoveTowards(tf.position, goal.center, dist/60);
         anim.Walk(dist);
         // Reaching the target exactly is what moves the pedestrian on to the next waypoint. Reaching
         // the retrace point after a dodge sends it on to the waypoint it was walking to.
-        if(tf.position == pBounds.center)
+        if(tf.position == goal.center)
         {
             if(nextPoint != null && tf.position != nextPoint.position) Diff();
             else ChangeWaypoint();
@@ -183,7 +183,7 @@ public class WPedestrian : MonoBehaviour
         anim.walking = true;
         anim.Dodge(true, tf.InverseTransformVector(diff.dir).x);
         // The dodge goal is placed half the dodge speed away, opposite to that direction.
-        pBounds.center = tf.position - diff.dir * properties.dodgeSpeed * 0.5f;
+        goal.center = tf.position - diff.dir * properties.dodgeSpeed * 0.5f;
         WAudio.PlaySound(properties.voice, properties.audio);
     }
 
@@ -234,22 +234,22 @@ public class WPedestrian : MonoBehaviour
         bool dropCheck = true;
         // Only surfaces facing mostly upward, with normal.y above 0.5, count as ground to step
         // onto.
-        if (Physics.Raycast(ray, out hit, range, (int)properties.collideWith))
+        if (Physics.Raycast(ray, out hit, range, properties.collideWith))
         {
             if (hit.normal.y > 0.5f)
             {
                 dropCheck = false;
-                pBounds.center = new Vector3(pBounds.center.x, hit.point.y, pBounds.center.z);
-                tf.position = Vector3.MoveTowards(tf.position, pBounds.center, step);
+                goal.center = new Vector3(goal.center.x, hit.point.y, goal.center.z);
+                tf.position = Vector3.MoveTowards(tf.position, goal.center, step);
             }
         }
         if (dropCheck)
         {
             // With no ground the goal is pulled back toward the pedestrian, which shortens the
             // dodge rather than stepping off an edge.
-            pBounds.center = Vector3.MoveTowards(pBounds.center, tf.position, step);
+            goal.center = Vector3.MoveTowards(goal.center, tf.position, step);
         }
-        if (tf.position == pBounds.center)
+        if (tf.position == goal.center)
         {
             Stop(true);
         }
@@ -266,11 +266,11 @@ public class WPedestrian : MonoBehaviour
         }
 
         diff.Update(target - tf.position);
-        // The height part of the direction is dropped right after diffY is set, so movement stays
+        // The height part of the direction is dropped right after slopeFactor is set, so movement stays
         // flat.
-        diffY = 1 - Mathf.Abs(diff.dir.y) * 0.8f; // Normalize diff in terms of speed. 80 percent of dir.y is used.
+        slopeFactor = 1 - Mathf.Abs(diff.dir.y) * 0.8f; // Normalize diff in terms of speed. 80 percent of dir.y is used.
         diff.Update(WGame.Flatten(diff.raw));
-        pBounds.center = target;
+        goal.center = target;
         state = s_moving;
     }
     // Change direction

@@ -30,20 +30,20 @@ string poolPath = "POOL." + what.name.Replace("(Clone)",string.Empty);
 
 Transform pool = transform.Find(poolPath);
 
-Transform findOne = null;
+Transform instance = null;
 
 // create new if pool doesn't exist
 if(pool == null || (pool != null && pool.childCount <= 0))
- findOne = Instantiate(what).transform;
+ instance = Instantiate(what).transform;
 else
 {
- findOne = pool.GetChild(0); // pop top instance
+ instance = pool.GetChild(0); // pop top instance
  // Detaching keeps a taken instance from being handed out twice, since the pool only hands out its
  // first child.
- findOne.SetParent(null);    // disconnect
+ instance.SetParent(null);    // disconnect
 }
 
-return findOne.gameObject;
+return instance.gameObject;
 }
 
 /// <summary>
@@ -69,18 +69,16 @@ public GameObject Unpool(GameObject what, Transform tf)
 
 public WProjectile Unpool(WProjectile what, Transform tf)
 {
-        WProjectile p = Unpool(what.gameObject).GetComponent<WProjectile>();
-        Transform unpooled = p.transform;
-        PlaceUnpooled(unpooled, tf);
-        return p;
+        WProjectile projectile = Unpool(what.gameObject).GetComponent<WProjectile>();
+        PlaceUnpooled(projectile.transform, tf);
+        return projectile;
 }
 
 public WEffect Unpool(WEffect what, Transform tf)
 {
-        WEffect p = Unpool(what.gameObject).GetComponent<WEffect>();
-        Transform unpooled = p.transform;
-        PlaceUnpooled(unpooled, tf);
-        return p;
+        WEffect effect = Unpool(what.gameObject).GetComponent<WEffect>();
+        PlaceUnpooled(effect.transform, tf);
+        return effect;
 }
 
 public void Flush()

@@ -17,15 +17,14 @@ public class WProp : MonoBehaviour
     void PropCol(Collision contact)
     {
         // Only the first contact is used to find the other body.
-        Collider c = contact.contacts[0].otherCollider;
-        Rigidbody r = c.attachedRigidbody;
-        if (r != null)
+        Rigidbody body = contact.contacts[0].otherCollider.attachedRigidbody;
+        if (body != null)
         {
-            if (r.gameObject.tag == "Player")
+            if (body.gameObject.tag == "Player")
             {
                 // The collision impulse, over the body's mass, is taken off the player's velocity on
                 // enter and on every step of contact.
-                r.velocity -= contact.impulse / r.mass;
+                body.velocity -= contact.impulse / body.mass;
             }
         }
     }

@@ -53,8 +53,8 @@ public class WRiderAudio : WSoundLibrary {
 	/// Disables every rider source, which silences loops as well as one-shots. UpdateSource also
 	/// reapplies this flag every time it runs.
 	/// </summary>
-	public void Pause(bool p) {
-		pause = p;
+	public void Pause(bool paused) {
+		pause = paused;
 		sources.body.enabled 	= !pause;
 		sources.body2.enabled 	= !pause;
 		sources.footL.enabled 	= !pause;
@@ -84,8 +84,8 @@ public class WRiderAudio : WSoundLibrary {
 		}
 	}
 
-	public void Play(int s, AudioSource source = null) {
-		Play(Get(s, material), source);
+	public void Play(int id, AudioSource source = null) {
+		Play(Get(id, material), source);
 	}
 	/// <summary>
 	/// Volume and pitch are set only for this call and then put back, so a loop on the same source
@@ -97,8 +97,8 @@ public class WRiderAudio : WSoundLibrary {
 				source = sources.body;
 			}
 
-			float cvol = source.volume;
-			float cpitch = source.pitch;
+			float oldVolume = source.volume;
+			float oldPitch = source.pitch;
 
 			source.volume = 1;
 			source.pitch = sound.pitch;
@@ -110,13 +110,13 @@ public class WRiderAudio : WSoundLibrary {
 				AudioSource.PlayClipAtPoint(sound.clips[Random.Range(0, sound.clips.Length)], source.transform.position, sound.volume);
 			}
 
-			source.volume = cvol;
-			source.pitch = cpitch;
+			source.volume = oldVolume;
+			source.pitch = oldPitch;
 		}
 	}
 	
-	public void Loop(int s, AudioSource source = null, bool noIntro = false) {
-		Loop(GetLoop(s, material), source, noIntro);
+	public void Loop(int id, AudioSource source = null, bool noIntro = false) {
+		Loop(GetLoop(id, material), source, noIntro);
 	}
 	/// <summary>
 	/// The intro fires first as a detached one-shot, then the loop starts on the source.

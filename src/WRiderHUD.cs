@@ -39,8 +39,8 @@ public class WRiderHUD : MonoBehaviour {
 	/// <summary>
 	/// Drives the animator's "Points/In" and "Points/Out" triggers.
 	/// </summary>
-	public void Points(bool inorout = true) {
-		anim.Action("Points/"+WGame.BoolFork(inorout, "Out", "In"));
+	public void Points(bool pointsIn = true) {
+		anim.Action("Points/"+WGame.BoolFork(pointsIn, "Out", "In"));
 	}
 
 	public void UpdateAddedScore(int points) {
@@ -114,7 +114,6 @@ public class WRiderHUD : MonoBehaviour {
 	/// Moves 0.01 per fixed step. For example, going from 1 to 0.5 takes 50 fixed updates.
 	/// </summary>
 	IEnumerator DoUpdateHealth(float health) {
-		float pFill	= lifeBar.fillAmount;
 		while(lifeBar.fillAmount != health) {
 			lifeBar.fillAmount 		= Mathf.MoveTowards(lifeBar.fillAmount, health, 0.01f);
 			yield return new WaitForFixedUpdate();
@@ -132,14 +131,14 @@ public class WRiderHUD : MonoBehaviour {
 
 		// Alpha is energy over threshold, scaled by 0.75 while below it. For example, 0.4 of a 0.8
 		// threshold gives alpha 0.375. At or above the threshold the bar is fully opaque.
-		Color _new	= energyBar.color;
-		float f 	= energy / eThreshold;
-		if(f < 1f) {
-			f *= 0.75f;
+		Color colour	= energyBar.color;
+		float alpha 	= energy / eThreshold;
+		if(alpha < 1f) {
+			alpha *= 0.75f;
 		}
 		
-		_new.a 		= Mathf.Clamp01(f);
-		energyBar.color = _new;
+		colour.a 		= Mathf.Clamp01(alpha);
+		energyBar.color = colour;
 	}
 
 	public void Enable(bool enable) {

@@ -152,23 +152,23 @@ public class WRiderTrickControl : WRiderTrick {
 		// For an alley-oop, the name is chosen in order: the alleyOop name, then the fakie name,
 		// then the base name.
 		if(prefix == p_alleyOop) {
-			string _name = grind.name;
+			string grindName = grind.name;
 			if(grind.alleyOop != string.Empty) {
-				_name = grind.alleyOop;
+				grindName = grind.alleyOop;
 			}
 			else if(grind.fakie != string.Empty) {
-				_name = grind.fakie;
+				grindName = grind.fakie;
 			}
-			name = prefix+" "+_name;
+			name = prefix+" "+grindName;
 		}
 		else if(prefix != string.Empty) {
-			string _name = grind.name;
+			string grindName = grind.name;
 			// Zerospin uses the fakie grind name when one exists. Other prefixes always use the
 			// base name.
 			if(prefix == p_zerospin && grind.fakie != string.Empty) {
-				_name = grind.fakie;
+				grindName = grind.fakie;
 			}
-			name = prefix+" "+_name;
+			name = prefix+" "+grindName;
 		}
 		else {
 			name = grind.name;

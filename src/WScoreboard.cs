@@ -15,13 +15,13 @@ public class WScoreboard : MonoBehaviour
 
     public Color newScoreColour;
 
-    private int newScore;
+    private int newScoreIndex;
     private bool hasNewScore;
 
     void Update()
     {
         if (hasNewScore) {
-            scoreText[newScore].color = newScoreColour;
+            scoreText[newScoreIndex].color = newScoreColour;
         }
     }
 
@@ -51,7 +51,7 @@ public class WScoreboard : MonoBehaviour
         }
         // If the new score tied an existing one, IndexOf highlights the first equal entry.
         if (scores.Contains(score)) {
-            newScore = scores.IndexOf(score);
+            newScoreIndex = scores.IndexOf(score);
             hasNewScore = true;
         }
     }
@@ -62,8 +62,8 @@ public class WScoreboard : MonoBehaviour
         // Always returns ten entries, using 0 for empty ranks.
         for(int i = 0; i < 10; i++)
         {
-            float newScore = PlayerPrefs.GetFloat(PrefsName(name, i));
-            s.Add(newScore);
+            float score = PlayerPrefs.GetFloat(PrefsName(name, i));
+            s.Add(score);
         }
         return s;
     }
@@ -97,9 +97,9 @@ public class WScoreboard : MonoBehaviour
     /// <summary>
     /// Keys are per board name and rank, e.g. board "time" rank 3 gives "S_time_3".
     /// </summary>
-    public string PrefsName(string pName, int rank)
+    public string PrefsName(string boardName, int rank)
     {
-        return ("S_" + pName + "_" + rank);
+        return "S_" + boardName + "_" + rank;
     }
 
     private int ByScore(float s1, float s2)

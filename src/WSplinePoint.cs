@@ -40,7 +40,7 @@ public class WSplinePoint
 		lerp = point.Find(name);
 		if (lerp == null)
 		{
-			lerp = (new GameObject(name)).transform;
+			lerp = new GameObject(name).transform;
 			lerp.parent = point;
 			lerp.localEulerAngles = Vector3.zero;
 			lerp.localScale = Vector3.one;

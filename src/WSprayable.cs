@@ -28,7 +28,7 @@ public class WSprayable : MonoBehaviour
     {
         // Progress per fixed step is fixedDeltaTime / sprayTime times the tagger's speed factor;
         // it requires taggedBy to be set.
-        sprayRate = Mathf.Clamp01(sprayRate + (Time.fixedDeltaTime / sprayTime) * taggedBy.handling.tagging.speedFactor);
+        sprayRate = Mathf.Clamp01(sprayRate + Time.fixedDeltaTime / sprayTime * taggedBy.handling.tagging.speedFactor);
         if (sprayRate >= 1)
         {
             Done();
@@ -51,10 +51,10 @@ public class WSprayable : MonoBehaviour
 
         // Linked surfaces mirror this one's tagger and progress; two surfaces linked to each other
         // would recurse without end.
-        foreach(WSprayable s in linkedTo)
+        foreach(WSprayable linked in linkedTo)
         {
-            s.taggedBy = taggedBy;
-            s.MatUpdate(rate);
+            linked.taggedBy = taggedBy;
+            linked.MatUpdate(rate);
         }
     }
 
@@ -62,12 +62,12 @@ public class WSprayable : MonoBehaviour
     /// Completion turns the colliders off so the surface can no longer be sprayed; Done(false)
     /// turns them back on.
     /// </summary>
-    private void Done(bool d = true)
+    private void Done(bool isDone = true)
     {
-        done = d;
+        done = isDone;
         foreach (Collider c in colliders)
         {
-            c.enabled = !d;
+            c.enabled = !isDone;
         }
         if(taggedBy != null)
         {

@@ -13,8 +13,8 @@ public class WTouchButton : MonoBehaviour
     /// </summary>
     private bool[] HasTouch()
     {
-        bool ret = false;
-        bool sw = false;
+        bool touched = false;
+        bool changed = false;
         foreach(Touch touch in Input.touches)
         {
             Rect touchRect = new Rect(touch.position, new Vector2(touch.radius, touch.radius));
@@ -22,19 +22,18 @@ public class WTouchButton : MonoBehaviour
             {
                 if(touch.phase == TouchPhase.Ended)
                 {
-                    sw = true;
-                    ret = false;
+                    changed = true;
+                    touched = false;
                 }
                 else
                 {
-                    ret = true;
+                    touched = true;
                     if (touch.phase == TouchPhase.Began)
-                        sw = true;
+                        changed = true;
                 }
             }
         }
-        bool[] toReturn = { ret, sw };
-        return toReturn;
+        return new bool[] { touched, changed };
     }
 
     public void Pressed()
@@ -53,21 +52,18 @@ public class WTouchButton : MonoBehaviour
     public bool IsDown()
     {
         bool[] hasTouch = HasTouch();
-        bool isDown = hasTouch[0];
-        return isDown;
+        return hasTouch[0];
     }
 
     public bool WasPressed()
     {
         bool[] hasTouch = HasTouch();
-        bool wasPressed = hasTouch[0] && hasTouch[1];
-        return wasPressed;
+        return hasTouch[0] && hasTouch[1];
     }
 
     public bool WasReleased()
     {
         bool[] hasTouch = HasTouch();
-        bool wasReleased = ((!hasTouch[0]) && hasTouch[1]);
-        return wasReleased;
+        return !hasTouch[0] && hasTouch[1];
     }
 }

@@ -38,15 +38,15 @@ for(int i=0;i < wheels.Length;i ++)
    if(steerable[i]) // apply steering
    {
      // An angVel of 0.5 with steerFactor 1 gives 45 degrees, inside the default 60 clamp.
-     float val = angVel * 90.0f * steerFactor;
-     steerings[i] = Mathf.Clamp(val,-steerClamp,steerClamp);
+     float steer = angVel * 90.0f * steerFactor;
+     steerings[i] = Mathf.Clamp(steer,-steerClamp,steerClamp);
    }
 
-   Vector3 wp;
-   Quaternion wq;
-   wheelCols[i].GetWorldPose(out wp,out wq);
+   Vector3 wheelPosition;
+   Quaternion wheelRotation;
+   wheelCols[i].GetWorldPose(out wheelPosition,out wheelRotation);
 
-   wheels[i].position = wp; // apply positions
+   wheels[i].position = wheelPosition; // apply positions
 
    // Only yaw is set, so wheel spin from the collider pose is dropped.
    wheels[i].localEulerAngles = Vector3.up * 
@@ -63,12 +63,12 @@ float torsoPitch = Mathf.Clamp(-vel.z * 90.0f * rollFactor,
 float torsoRoll  = Mathf.Clamp(vel.x * 90.0f * rollFactor,
                                -rollClamp,rollClamp);
 
-Vector3 pr = new Vector3(torsoPitch,0,torsoRoll);
+Vector3 targetEulers = new Vector3(torsoPitch,0,torsoRoll);
 
 body.localEulerAngles = new Vector3(
-Mathf.LerpAngle(body.localEulerAngles.x,pr.x,pathSmoothing),
-Mathf.LerpAngle(body.localEulerAngles.y,pr.y,pathSmoothing),
-Mathf.LerpAngle(body.localEulerAngles.z,pr.z,pathSmoothing)
+Mathf.LerpAngle(body.localEulerAngles.x,targetEulers.x,pathSmoothing),
+Mathf.LerpAngle(body.localEulerAngles.y,targetEulers.y,pathSmoothing),
+Mathf.LerpAngle(body.localEulerAngles.z,targetEulers.z,pathSmoothing)
 );
 
 }
@@ -144,10 +144,10 @@ public virtual void Animate()
   aVel = transform.InverseTransformVector(tf.forward - oneFrameAgo.forward);
 
   // find the change in relative velocities
-  Vector3 da = vel - oneFrameVel + Vector3.right * (aVel.x * vel.z);
+  Vector3 frameAccel = vel - oneFrameVel + Vector3.right * (aVel.x * vel.z);
 
   // smooth over in time
-  accel = Vector3.Lerp(accel,da,0.1f);
+  accel = Vector3.Lerp(accel,frameAccel,0.1f);
 
   // remap vel based on max speed
   float velMotionAmt = Mathf.Lerp(0.01f,vel.sqrMagnitude,vel.sqrMagnitude / 0.01f);
@@ -201,10 +201,10 @@ public virtual void Drive()
 
   // engine stuff
 
-  float tPitch = Mathf.Lerp(1.0f,properties.enginePitch,vel.sqrMagnitude);
+  float targetPitch = Mathf.Lerp(1.0f,properties.enginePitch,vel.sqrMagnitude);
 
   if(properties.engine)
-     properties.engine.pitch = Mathf.Lerp(properties.engine.pitch,tPitch,
+     properties.engine.pitch = Mathf.Lerp(properties.engine.pitch,targetPitch,
         properties.pathSmoothing);
 
 }
@@ -237,7 +237,7 @@ public void Align(Vector3 dir)
 {
   int groundCount = 0;
   Vector3 normal = Vector3.zero;
-  Vector3 agreement = Vector3.zero;
+  Vector3 contactPoint = Vector3.zero;
 
   // find the average ground normal between the wheels
   foreach(WheelCollider wheel in properties.wheelCols)
@@ -248,7 +248,7 @@ public void Align(Vector3 dir)
     {
       ++ groundCount;
       normal    += info.normal;
-      agreement += info.point;
+      contactPoint += info.point;
     }
   
   }
@@ -258,7 +258,7 @@ public void Align(Vector3 dir)
   if(groundCount > 0) // reconcile the average
   {
     normal    *= 1.0f / groundCount;
-    agreement *= 1.0f / groundCount;
+    contactPoint *= 1.0f / groundCount;
 
    // the wheels are on the same plane
    target = Vector3.ProjectOnPlane(dir,normal);
