@@ -284,7 +284,7 @@ public class Animator : Behaviour, IEngineUpdate
 
     public Vector3 bodyPosition { get { return transform.position + transform.up; } }
 
-    void IK()
+    void EnsureIK()
     {
         if (ikPos != null) return;
         ikPos = new Vector3[4];
@@ -293,12 +293,12 @@ public class Animator : Behaviour, IEngineUpdate
         hintW = new float[4];
     }
 
-    public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { IK(); ikPos[(int)goal] = goalPosition; }
-    public Vector3 GetIKPosition(AvatarIKGoal goal) { IK(); return ikPos[(int)goal]; }
-    public void SetIKPositionWeight(AvatarIKGoal goal, float value) { IK(); ikPosW[(int)goal] = value; }
-    public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) { IK(); hintPos[(int)hint] = hintPosition; }
-    public Vector3 GetIKHintPosition(AvatarIKHint hint) { IK(); return hintPos[(int)hint]; }
-    public void SetIKHintPositionWeight(AvatarIKHint hint, float value) { IK(); hintW[(int)hint] = value; }
+    public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { EnsureIK(); ikPos[(int)goal] = goalPosition; }
+    public Vector3 GetIKPosition(AvatarIKGoal goal) { EnsureIK(); return ikPos[(int)goal]; }
+    public void SetIKPositionWeight(AvatarIKGoal goal, float value) { EnsureIK(); ikPosW[(int)goal] = value; }
+    public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) { EnsureIK(); hintPos[(int)hint] = hintPosition; }
+    public Vector3 GetIKHintPosition(AvatarIKHint hint) { EnsureIK(); return hintPos[(int)hint]; }
+    public void SetIKHintPositionWeight(AvatarIKHint hint, float value) { EnsureIK(); hintW[(int)hint] = value; }
     public void SetLookAtPosition(Vector3 lookAtPosition) { lookAtPos = lookAtPosition; }
     public Vector3 GetLookAtPosition() { return lookAtPos; }
 
@@ -324,8 +324,8 @@ public class Animator : Behaviour, IEngineUpdate
         {
             LayerState s = states[l];
             AnimationClip c = s.clip;
-            int k0 = stateNames.IndexOf(s.name);
-            float ldt = k0 >= 0 && k0 < stateSpeedParameters.Count && stateSpeedParameters[k0] != null ? dt * GetFloat(stateSpeedParameters[k0]) : dt;
+            int stateIndex = stateNames.IndexOf(s.name);
+            float ldt = stateIndex >= 0 && stateIndex < stateSpeedParameters.Count && stateSpeedParameters[stateIndex] != null ? dt * GetFloat(stateSpeedParameters[stateIndex]) : dt;
             if (c == null || ldt <= 0f || c.length <= 0f)
             {
                 continue;

@@ -62,8 +62,8 @@ public class Rigidbody : Component
         angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
         for (int i = 0; i < 3; i++)
         {
-            if (((int)constraints & (2 << i)) != 0) velocity[i] = 0f;
-            if (((int)constraints & (16 << i)) != 0) angularVelocity[i] = 0f;
+            if (((int)constraints & ((int)RigidbodyConstraints.FreezePositionX << i)) != 0) velocity[i] = 0f;
+            if (((int)constraints & ((int)RigidbodyConstraints.FreezeRotationX << i)) != 0) angularVelocity[i] = 0f;
         }
         transform.position += velocity * dt;
         float w = angularVelocity.magnitude;

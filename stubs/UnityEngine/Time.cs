@@ -5,7 +5,7 @@ namespace UnityEngine;
 public class Time
 {
     internal static bool inFixed;
-    internal static double frameTime, fixedTime0, unscaled;
+    internal static double frameTime, fixedStepTime, unscaled;
     static float dt, udt;
 
     public static float timeScale { get; set; } = 1f;
@@ -13,8 +13,8 @@ public class Time
     public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
     public static float unscaledDeltaTime { get { return udt; } }
     public static float fixedUnscaledDeltaTime { get { return timeScale > 0f ? fixedDeltaTime / timeScale : fixedDeltaTime; } }
-    public static float time { get { return (float)(inFixed ? fixedTime0 : frameTime); } }
-    public static float fixedTime { get { return (float)fixedTime0; } }
+    public static float time { get { return (float)(inFixed ? fixedStepTime : frameTime); } }
+    public static float fixedTime { get { return (float)fixedStepTime; } }
     public static float unscaledTime { get { return (float)unscaled; } }
     public static float realtimeSinceStartup { get { return (float)unscaled; } }
     public static int frameCount { get; private set; }
@@ -31,13 +31,13 @@ public class Time
     internal static void BeginFixed()
     {
         inFixed = true;
-        fixedTime0 += fixedDeltaTime;
+        fixedStepTime += fixedDeltaTime;
     }
 
     internal static void Reset()
     {
         inFixed = false;
-        frameTime = fixedTime0 = unscaled = 0;
+        frameTime = fixedStepTime = unscaled = 0;
         dt = udt = 0f;
         timeScale = 1f;
         fixedDeltaTime = 0.02f;
