@@ -29,7 +29,7 @@ public static class Scoreboards
             board.endMenu.firstSelected = Make.Button("end", board.endMenu.transform, board, "End").gameObject;
             Make.Button("retry", board.endMenu.transform, board, "Retry");
             board.endMenu.gameObject.SetActive(false);
-            prefabs[i] = (WScoreboard)PlayerLoop.Prefab(go).GetComponent<WScoreboard>();
+            prefabs[i] = PlayerLoop.Prefab(go).GetComponent<WScoreboard>();
         }
         return prefabs;
     }

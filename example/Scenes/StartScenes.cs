@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The first two scenes: prestart (PreStart loads start) and start, holding the game object that
@@ -39,7 +40,7 @@ public static class StartScenes
         Transform musicUI = Make.Obj("musicUI", go.transform).transform;
         music.title = Make.Label("songTitle", musicUI);
         music.artist = Make.Label("songArtist", musicUI);
-        music.volumeSlider = Make.Part<UnityEngine.UI.Slider>("musicVolume", musicUI);
+        music.volumeSlider = Make.Part<Slider>("musicVolume", musicUI);
         music.volumeSlider.value = 1f;
         music.titleAnim = Make.Part<Animator>("musicAnim", musicUI);
         audio.universalSounds.name = "universal";

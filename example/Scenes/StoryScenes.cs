@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The adventure's story scenes and the dialogue parts the levels share: `intro` (New game; its
@@ -67,7 +68,7 @@ public static class StoryScenes
     {
         T w = Make.Part<T>("dialogueWindow", canvas);
         w.cam = cam;
-        w.bg = Make.Part<UnityEngine.UI.Image>("dialogueBG", w.transform).gameObject;
+        w.bg = Make.Part<Image>("dialogueBG", w.transform).gameObject;
         w.characterName = Make.Label("characterName", w.transform);
         w.window = Make.Label("dialogueText", w.transform);
         w.sound = Make.Part<AudioSource>("dialogueAudio", w.transform);

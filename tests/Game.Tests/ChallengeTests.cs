@@ -13,7 +13,7 @@ public class ChallengeTests : GameTest
 
     /// <summary>
     /// Tags each untagged spot the challenge counts (not done, so not a linked one) as the rhythm
-    /// bar does when a segment is finished (the bar itself is the graffiti job's), all but the
+    /// bar does when a segment is finished (GraffitiTests plays the bar itself), all but the
     /// last leaveOut; the first is also taken on to a throwup when asked. Returns how many.
     /// </summary>
     static int Tag(int leaveOut = 0, bool throwup = false)

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 8 and 9: tagging the city's spots through the rhythm bar (spot_a: segments of 1.5, 1.5 and
+/// Tagging the city's spots through the rhythm bar (spot_a: segments of 1.5, 1.5 and
 /// 2 s, the first with one press zone from 0.3 to 0.7) and spraying the van by the start point.
 /// </summary>
 public class GraffitiTests : GameTest

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Free ride in the city: the level start, riding, tricks, grinds, the clock and pause.</summary>
@@ -18,7 +19,7 @@ public class LevelTests : GameTest
     {
         Launch();
         Assert.Equal("Nat(Clone)", Rider.name);
-        Assert.Equal("city", UnityEngine.SceneManagement.SceneManager.activeSceneName);
+        Assert.Equal("city", SceneManager.activeSceneName);
         Assert.Contains("time: 120.0", Run("screen"));
         Run("hold UpArrow\nwait 1.2");
         Assert.False(System.input.enabled);

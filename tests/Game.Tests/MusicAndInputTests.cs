@@ -1,11 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class MusicAndInputTests : GameTest
 {
     static string Song()
     {
-        return Find<UnityEngine.UI.Text>("songTitle").text;
+        return Find<Text>("songTitle").text;
     }
 
     [Fact]
